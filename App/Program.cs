@@ -1,0 +1,42 @@
+using System;
+using System.Windows.Forms;
+
+namespace App
+{
+    /// <summary>
+    /// Start of the program: App.exe &lt;command&gt; [args]. Each command creates the real classes and sets them going.
+    /// </summary>
+    static class Program
+    {
+        internal const string Usage = @"usage: App.exe <command> [args]
+  ventes                      opens the NF525 sales form";
+
+        [STAThread]
+        static int Main(string[] args)
+        {
+            Form form;
+            int code = Lancer(args, out form);
+            if (form != null)
+                Application.Run(form);
+            return code;
+        }
+
+        /// <summary>
+        /// Runs a console command, or builds the form of a screen command (form is then set and left to the caller to run).
+        /// A missing or wrong argument prints the usage and gives 1.
+        /// </summary>
+        internal static int Lancer(string[] args, out Form form)
+        {
+            form = null;
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                case "ventes":
+                    form = new Ventes.ListeVentesNF525();
+                    return 0;
+                default:
+                    Console.Error.WriteLine(Usage);
+                    return 1;
+            }
+        }
+    }
+}

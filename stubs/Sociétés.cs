@@ -1,0 +1,2 @@
+// Stand-in for the outside library Sociétés: imported by ListeVentesNF525.cs, nothing used.
+namespace Sociétés { class Vide { } }
