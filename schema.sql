@@ -48,3 +48,13 @@ END $$;
 CREATE TABLE article (
     no_article bigserial PRIMARY KEY, no_critmod bigint, no_magasin bigint, no_libtaille bigint,
     pa_hc numeric, pa numeric, pva numeric, pamp numeric, pvaht numeric, qsm integer NOT NULL DEFAULT 0);
+
+-- 003 model creation (issue 8): barcodes (code.type = TTypeDeCode as int) linked to a variant's size, the sequence of the
+-- generated EAN-13, and the availabilities of a variant per size.
+CREATE TABLE code (no_code bigserial PRIMARY KEY, code text, type integer NOT NULL DEFAULT 0);
+CREATE TABLE critcode (no_critcode bigserial PRIMARY KEY, no_code bigint, no_critmod bigint, no_libtaille bigint);
+CREATE SEQUENCE seq_ean13;
+CREATE TABLE disponibilite (
+    no_disponibilite bigserial PRIMARY KEY, no_critmod bigint, no_libtaille bigint, typedispo integer NOT NULL DEFAULT 0,
+    datedispo date, stockfourn integer NOT NULL DEFAULT 0, typedispopack integer NOT NULL DEFAULT 0, datedispopack date,
+    datemep date, vrac boolean, taillefour text);
