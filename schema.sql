@@ -48,3 +48,18 @@ END $$;
 CREATE TABLE article (
     no_article bigserial PRIMARY KEY, no_critmod bigint, no_magasin bigint, no_libtaille bigint,
     pa_hc numeric, pa numeric, pva numeric, pamp numeric, pvaht numeric, qsm integer NOT NULL DEFAULT 0);
+
+-- 004 budget import (IBudget on Extracteur): a referencier's layout of a file (each field named by its ChampDImportation
+-- value at its column, from 1; the options by their OptionImportion value), the budgets, the record of imported files.
+CREATE TABLE param_referencier_champ (
+    no_param_referencier_champ bigserial PRIMARY KEY, no_param_referencier bigint NOT NULL, champ text NOT NULL,
+    position integer NOT NULL, separateur text NOT NULL DEFAULT ';');
+CREATE TABLE param_referencier_option (
+    no_param_referencier_option bigserial PRIMARY KEY, no_param_referencier bigint NOT NULL, option text NOT NULL,
+    valeur boolean NOT NULL DEFAULT true);
+CREATE TABLE budget (
+    no_budget bigserial PRIMARY KEY, no_collection bigint NOT NULL, no_fournisseur bigint, no_classification bigint,
+    qte integer NOT NULL DEFAULT 0, montant numeric NOT NULL DEFAULT 0);
+CREATE TABLE fichier_import (
+    no_fichier_import bigserial PRIMARY KEY, nom text, typeimport integer, no_param_referencier bigint, lignes integer,
+    dateimport timestamp NOT NULL DEFAULT now());

@@ -9,7 +9,8 @@ namespace App
     static class Program
     {
         internal const string Usage = @"usage: App.exe <command> [args]
-  ventes                      opens the NF525 sales form";
+  ventes                      opens the NF525 sales form
+  import-budget <file> [<no_param_referencier>]  imports a budget file (fields placed by the referencier)";
 
         [STAThread]
         static int Main(string[] args)
@@ -33,6 +34,8 @@ namespace App
                 case "ventes":
                     form = new Ventes.ListeVentesNF525();
                     return 0;
+                case "import-budget":
+                    return Import.Budget(args);
                 default:
                     Console.Error.WriteLine(Usage);
                     return 1;

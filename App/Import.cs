@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using mellaNia.Importateur;
+using mellaNia.Utilitaire;
+using RepCommon;
+using RepGestionBase;
+using RepGestionBase.Replication;
+using TemplateObjet;
+
+namespace App
+{
+    /// <summary>
+    /// The console host of an import: messages and warnings printed (and kept), one base for the whole run,
+    /// instructions applied at once. Executer runs an importer on a file.
+    /// </summary>
+    class Import : IExtracteur, IDisposable
+    {
+        private ContexteMetier _Contexte;
+
+        public List<string> Lignes { get; } = new List<string>();
+        public bool Graphique => false;
+        public void Message(string s) { Ecrire(s); }
+        public void Warning(string s) { Ecrire("ATTENTION : " + s); }
+        public ContexteMetier CreateContexteMetier(ProgressTraitment source) => _Contexte ?? (_Contexte = new ContexteMetier());
+
+        public void SendToReplicateur(ProgressTraitment source, Instruction inst)
+        {
+            CreateContexteMetier(source).SendToReplicateur(inst, Constantes.RepPriorities.Normal, Constantes.JobTypes.Synchronization);
+        }
+
+        private void Ecrire(string s)
+        {
+            Lignes.Add(s);
+            Console.WriteLine(s);
+        }
+
+        /// <summary>Init, Import for each line, Fin, then Enregistrement when Fin let it continue. False when nothing was written.</summary>
+        public bool Executer(Extracteur extracteur, string fichier)
+        {
+            ProgressTraitment source = new ProgressTraitment(null, null, null);
+            if (!extracteur.Traitement(source, fichier))
+            {
+                Warning("Erreurs dans le fichier : rien n'est écrit");
+                return false;
+            }
+            extracteur.Enregistrement(source);
+            return true;
+        }
+
+        public void Dispose() { _Contexte?.Dispose(); }
+
+        /// <summary>import-budget &lt;file&gt; [&lt;no_param_referencier&gt;] (by default the user's setting No_Param_Referencier).</summary>
+        internal static int Budget(string[] args)
+        {
+            long no;
+            if (args.Length < 2 || args.Length > 3 || !File.Exists(args[1]) || (args.Length == 3 && !long.TryParse(args[2], out no)))
+            {
+                Console.Error.WriteLine(Program.Usage);
+                return 1;
+            }
+            using (Import hote = new Import())
+            {
+                ContexteMetier ctx = hote.CreateContexteMetier(null);
+                string referencier = args.Length == 3 ? args[2] : ctx.UserParams.GetString("No_Param_Referencier");
+                object avant = ctx.SQLReader("SELECT coalesce(max(no_budget), 0) FROM budget");
+                if (!hote.Executer(new IBudget(hote, ctx.UserParams, OptionImp.Normal, referencier, false, ""), args[1]))
+                    return 2;
+                ctx.SQLReader(@"SELECT c.libelle, f.nom, cl.t_coderef, b.qte, b.montant FROM budget b JOIN collection c USING (no_collection)
+                    JOIN fournisseur f USING (no_fournisseur) JOIN classification cl USING (no_classification) WHERE b.no_budget > @p0 ORDER BY b.no_budget",
+                    data => hote.Message(string.Format("Budget {0} / {1} / {2} : {3} pour {4}", data.DataReader.GetString(0), data.DataReader.GetString(1),
+                        data.DataReader.GetString(2), data.DataReader.GetInt32(3), data.DataReader.GetString(4))), avant);
+                return 0;
+            }
+        }
+    }
+}
