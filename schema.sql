@@ -48,3 +48,22 @@ END $$;
 CREATE TABLE article (
     no_article bigserial PRIMARY KEY, no_critmod bigint, no_magasin bigint, no_libtaille bigint,
     pa_hc numeric, pa numeric, pva numeric, pamp numeric, pvaht numeric, qsm integer NOT NULL DEFAULT 0);
+
+-- Part 003, MetierMvt (stock movements between stores): the stores the user may emit from / receive into, the profiles,
+-- the supplier orders, the movement tree, the header links, and the tag codes not yet given to a header.
+ALTER TABLE magasin ADD COLUMN emis boolean NOT NULL DEFAULT true, ADD COLUMN recept boolean NOT NULL DEFAULT true;
+CREATE TABLE profil (no_profil bigserial PRIMARY KEY, no_rev_user bigint NOT NULL DEFAULT 0);
+CREATE TABLE entcde (no_entcde bigserial PRIMARY KEY, no_magasin bigint);
+CREATE TABLE mvtent (no_mvtent bigserial PRIMARY KEY, optionent integer NOT NULL DEFAULT 0, no_membre bigint, no_collection bigint,
+    no_fournisseur bigint, politiquedesaisie integer NOT NULL DEFAULT 0);
+CREATE TABLE mvtcde (no_mvtcde bigserial PRIMARY KEY, no_mvtent bigint, no_entcde bigint, no_magasin bigint, no_magasinrec bigint,
+    coefpa numeric NOT NULL DEFAULT 1);
+CREATE TABLE mvtmagasin (no_mvtmagasin bigserial PRIMARY KEY, no_mvtent bigint, typeent integer NOT NULL DEFAULT 0,
+    soustype integer NOT NULL DEFAULT 0, datevaleur timestamp NOT NULL DEFAULT now(), no_magasin bigint NOT NULL,
+    no_magasinlien bigint, sens integer NOT NULL DEFAULT 0, tag text);
+CREATE TABLE mvtlig (no_mvtlig bigserial PRIMARY KEY, no_mvtmagasin bigint, no_critmod bigint, heureutc timestamp, no_rev_profil bigint);
+CREATE TABLE mvtdet (no_mvtdet bigserial PRIMARY KEY, no_mvtlig bigint, qt_cde integer NOT NULL DEFAULT 0);
+CREATE TABLE mvtmagasinlien (no_mvtmagasinlien bigserial PRIMARY KEY, no_mvtmagasinref bigint, no_mvtmagasinvers bigint);
+CREATE TABLE code_guid (no_code_guid bigserial PRIMARY KEY, code text NOT NULL);
+CREATE VIEW _view_code_guid AS SELECT no_code_guid, code FROM code_guid c
+    WHERE NOT EXISTS (SELECT 1 FROM mvtmagasin m WHERE m.tag = trim(both '*' from c.code));

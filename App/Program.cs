@@ -9,7 +9,10 @@ namespace App
     static class Program
     {
         internal const string Usage = @"usage: App.exe <command> [args]
-  ventes                      opens the NF525 sales form";
+  ventes                      opens the NF525 sales form
+  mouvement <from store> <to store> <no_critmod>=<qty>... [lien=<no_mvtmagasin>...]
+                              checks and saves a stock transfer
+  mouvement <no_mvtent>       shows a saved movement and its check codes";
 
         [STAThread]
         static int Main(string[] args)
@@ -33,6 +36,8 @@ namespace App
                 case "ventes":
                     form = new Ventes.ListeVentesNF525();
                     return 0;
+                case "mouvement":
+                    return Mouvement.Lancer(args);
                 default:
                     Console.Error.WriteLine(Usage);
                     return 1;

@@ -40,3 +40,6 @@ namespace RepCommon
         }
     }
 }
+
+// Namespaces MetierMvt.cs imports, nothing used from them.
+namespace RepCommon.Interfaces.Global { class Vide { } }

@@ -297,3 +297,9 @@ namespace RepGestionBase.Replication
         }
     }
 }
+
+// Namespaces MetierMvt.cs imports, nothing used from them.
+namespace RepGestionBase.DataManager { class Vide { } }
+namespace RepGestionBase.Metadata { class Vide { } }
+namespace RepGestionBase.Tokens { class Vide { } }
+namespace RepGestionBase.Views.Internal { class Vide { } }

@@ -54,3 +54,7 @@ namespace RepGestionSQL
         }
     }
 }
+
+// Namespaces MetierMvt.cs imports, nothing used from them.
+namespace RepGestionSQL.Charges { class Vide { } }
+namespace RepGestionSQL.DataManager { class Vide { } }

@@ -388,3 +388,9 @@ namespace RepMetier.Metier
     {
     }
 }
+
+// Namespaces MetierMvt.cs imports, nothing used from them.
+namespace RepMetier.Interfaces.Furio { class Vide { } }
+namespace RepMetier.Metier.Collections.Caches { class Vide { } }
+namespace RepMetier.Statistiques { class Vide { } }
+namespace RepMetier.Tarifs { class Vide { } }

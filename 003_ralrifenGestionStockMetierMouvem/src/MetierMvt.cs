@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using RepCommon;
-using RepCommon.Constantes;
+using static RepCommon.Constantes;
 using RepCommon.Interfaces.Global;
 using RepGestionBase;
 using RepGestionBase.DataManager;
