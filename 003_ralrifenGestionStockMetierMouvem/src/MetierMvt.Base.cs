@@ -43,7 +43,6 @@ namespace ralrifen_GestionStock.Metier.Mouvement
         private void _InitMagasin(bool b)
         {
             _HashMagasin.Clear();
-            _Magasins.Clear();
             _DicCde.Clear();
             _DicMvtLig.Clear();
             _no_magasinreception = null;
