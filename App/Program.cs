@@ -10,7 +10,10 @@ namespace App
     {
         internal const string Usage = @"usage: App.exe <command> [args]
   ventes                      opens the NF525 sales form
-  import-budget <file> [<no_param_referencier>]  imports a budget file (fields placed by the referencier)";
+  import-budget <file> [<no_param_referencier>]  imports a budget file (fields placed by the referencier)
+  mouvement <from store> <to store> <no_critmod>=<qty>... [lien=<no_mvtmagasin>...]
+                              checks and saves a stock transfer
+  mouvement <no_mvtent>       shows a saved movement and its check codes";
 
         [STAThread]
         static int Main(string[] args)
@@ -36,6 +39,8 @@ namespace App
                     return 0;
                 case "import-budget":
                     return Import.Budget(args);
+                case "mouvement":
+                    return Mouvement.Lancer(args);
                 default:
                     Console.Error.WriteLine(Usage);
                     return 1;
