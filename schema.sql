@@ -48,3 +48,10 @@ END $$;
 CREATE TABLE article (
     no_article bigserial PRIMARY KEY, no_critmod bigint, no_magasin bigint, no_libtaille bigint,
     pa_hc numeric, pa numeric, pva numeric, pamp numeric, pvaht numeric, qsm integer NOT NULL DEFAULT 0);
+
+-- Model sheet (002_FicheStockModele): the model's themes, the values of the lookup properties of the variants
+-- (property numero = n for CritPropriete<n>), and the photos of the slideshows, stored under their sequence number.
+CREATE TABLE theme (no_theme bigserial PRIMARY KEY, no_modele bigint, libelle text);
+CREATE TABLE critpropriete (no_critpropriete bigserial PRIMARY KEY, numero integer, libelle text);
+CREATE TABLE photo (no_photo bigserial PRIMARY KEY, no_diaporama bigint, image bytea);
+CREATE SEQUENCE diaporama_seq;

@@ -9,7 +9,8 @@ namespace App
     static class Program
     {
         internal const string Usage = @"usage: App.exe <command> [args]
-  ventes                      opens the NF525 sales form";
+  ventes                      opens the NF525 sales form
+  modele <no_critmod>         opens the model sheet of that variant's model";
 
         [STAThread]
         static int Main(string[] args)
@@ -33,6 +34,8 @@ namespace App
                 case "ventes":
                     form = new Ventes.ListeVentesNF525();
                     return 0;
+                case "modele":
+                    return Modele.Lancer(args, out form);
                 default:
                     Console.Error.WriteLine(Usage);
                     return 1;

@@ -13,6 +13,14 @@ namespace RepCommon
         public enum JobTypes { Replication, Synchronization, Ordonnanceur }
     }
 
+    /// <summary>How a list column formats its text.</summary>
+    public enum ColumnCasing { None, UpCase, AllInitiaux, NumeriqueCurrency, NumeriqueEntier }
+
+    /// <summary>Transformation of a cell's data, handed to a column's style procedure.</summary>
+    public interface IDonneeTransform
+    {
+    }
+
     public static class StringSQL
     {
         /// <summary>Numbers for an IN(...) list; "NULL" when there is none, so the list stays valid.</summary>

@@ -134,6 +134,15 @@ namespace TemplateObjet.ParamsControl
     }
 }
 
+namespace TemplateObjet.API
+{
+    public static partial class FormatString
+    {
+        /// <summary>The text of a cell as it is shown: trimmed, "" for none.</summary>
+        public static string Style(string s) => (s ?? "").Trim();
+    }
+}
+
 namespace TemplateObjet.ParamsControl.LocalComportement
 {
     public enum TypePropriete { None, CheckBox, Table, Memo, Numerique128, NumeriqueCurrency, NumeriqueEntier, ListBox, Montant, Caractere, HTML }

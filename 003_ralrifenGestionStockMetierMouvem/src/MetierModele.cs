@@ -31,6 +31,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
             object no_modele = ctx.SQLReader(string.Format("SELECT no_modele FROM critmod WHERE no_critmod = {0}", NoCritMod));
             MetierModele metier = new MetierModele();
             if (no_modele != null) metier.Load(ctx, Convert.ToInt64(no_modele));
+            if (no_modele != null) metier.LireLibelles(ctx);
             return metier;
         }
 
@@ -50,7 +51,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
         /// <summary>The variants of the model, in the order they were read or added.</summary>
         public List<CritMod> CritMods
         {
-            get { return ((TClassTable)_Modele.GetTables("critmod")).Select(l => new CritMod(l)).ToList(); }
+            get { return ((TClassTable)_Modele.GetTables("critmod")).Select(l => new CritMod(l) { _MetierModele = this }).ToList(); }
         }
 
         public CritMod GetCritMod(long NoCritMod)
@@ -61,6 +62,40 @@ namespace ralrifen_GestionStock.Metier.Mouvement
         public CritMod GetCritMod(MagicNumber MagicCritMod)
         {
             return CritMods.FirstOrDefault(c => c.MagicCritMod == MagicCritMod);
+        }
+
+        /// <summary>Labels of the levels, collections and seasons of the variants, by table and key ("niveau1/5").</summary>
+        private readonly Dictionary<string, string> _Libelles = new Dictionary<string, string>();
+
+        private void LireLibelles(ContexteMetier ctx)
+        {
+            foreach (string t in new[] { "niveau1", "niveau2", "niveau3", "niveau4", "collection", "saison" })
+                ctx.SQLReader(string.Format("SELECT no_{0}, libelle FROM {0} WHERE no_{0} IN (SELECT no_{0} FROM critmod WHERE no_modele = @p0)", t),
+                    data => _Libelles[t + "/" + data.DataReader.GetString(0)] = data.DataReader.GetString(1), GetModeleNoModele());
+        }
+
+        /// <summary>The themes of the model.</summary>
+        public List<Theme> Themes
+        {
+            get { return ((TClassTable)_Modele.GetTables("theme")).Select(l => new Theme(l)).ToList(); }
+        }
+
+        /// <summary>The photo sequence bound to that variant, written on the next save.</summary>
+        public void SetCritModNoSequencePhoto(MagicNumber MagicCritMod, long? NoSequencePhoto)
+        {
+            GetCritMod(MagicCritMod)._Ligne["no_sequencephoto"] = NoSequencePhoto;
+        }
+
+        public class Theme
+        {
+            private readonly TClassTable _Ligne;
+
+            internal Theme(TClassTable ligne)
+            {
+                _Ligne = ligne;
+            }
+
+            public string Libelle { get { return (string)_Ligne["libelle"]; } }
         }
 
         public partial class CritMod
@@ -75,11 +110,36 @@ namespace ralrifen_GestionStock.Metier.Mouvement
             public long? No_CritMod { get { return (long?)_Ligne["no_critmod"]; } }
 
             public MagicNumber MagicCritMod { get { return _Ligne.MagicNumber; } }
+
+            internal MetierModele _MetierModele;
+
+            public string Libelle { get { return (string)_Ligne["libelle"]; } }
+            public object GetNiveau(int n) { return LibelleDe("niveau" + n); }
+            public object GetCollection() { return LibelleDe("collection"); }
+            public object GetSaison() { return LibelleDe("saison"); }
+            public bool Pm { get { return (bool)(_Ligne["pm"] ?? false); } }
+            public string Zonage { get { return (string)_Ligne["zonage"]; } }
+            public string GetCritPropriete(byte n) { return (string)_Ligne["propriete" + n]; }
+            public int Quarantaine { get { return Convert.ToInt32(_Ligne["quarantaine"] ?? 0); } }
+            public long? No_SequencePhoto { get { return (long?)_Ligne["no_sequencephoto"]; } }
+
+            /// <summary>The label of the row of that table that the variant points at; null when none.</summary>
+            private string LibelleDe(string table)
+            {
+                string s;
+                object no = _Ligne["no_" + table];
+                return no != null && _MetierModele._Libelles.TryGetValue(table + "/" + no, out s) ? s : null;
+            }
         }
 
         private class Ref_Modele : RefTable
         {
-            public Ref_Modele() : base("modele", new Ref_CritMod()) { }
+            public Ref_Modele() : base("modele", new Ref_CritMod(), new Ref_Theme()) { }
+        }
+
+        private class Ref_Theme : RefTable
+        {
+            public Ref_Theme() : base("theme") { }
         }
 
         private class Ref_CritMod : RefTable
