@@ -71,7 +71,7 @@ namespace App
             Button copier = new Button { Text = "Copier les photos", AutoSize = true };
             copier.Click += (s, e) => CopierPhotos();
             Button enregistrer = new Button { Text = "Enregistrer", AutoSize = true };
-            enregistrer.Click += (s, e) => Metier.Sauvegarde(Contexte, false);
+            enregistrer.Click += (s, e) => Enregistrer();
             FlowLayoutPanel boutons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 34 };
             boutons.Controls.AddRange(new Control[] { copier, enregistrer });
             Controls.AddRange(new Control[] { photos, Themes, Variantes, boutons });
@@ -93,6 +93,12 @@ namespace App
                 }
             tuile.MultiFocus = true;
             tuile.ForceSelectEnd();
+        }
+
+        /// <summary>Saves the model: the photo sequences bound to its variants.</summary>
+        internal void Enregistrer()
+        {
+            Metier.Sauvegarde(Contexte, false);
         }
 
         /// <summary>The other selected tiles get copies of the photos of the latest selected one.</summary>

@@ -119,7 +119,6 @@ namespace Listes
     public class BColumnHeader : ColumnHeader
     {
         private ListView _ListView;
-        private ContentAlignment _CheckAlign;
 
         public new ListView ListView { get { return base.ListView ?? _ListView; } set { _ListView = value; } }
         public ColumnCasing FormatChamp { get; set; }
