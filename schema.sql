@@ -92,3 +92,10 @@ CREATE TABLE mvtmagasinlien (no_mvtmagasinlien bigserial PRIMARY KEY, no_mvtmaga
 CREATE TABLE code_guid (no_code_guid bigserial PRIMARY KEY, code text NOT NULL);
 CREATE VIEW _view_code_guid AS SELECT no_code_guid, code FROM code_guid c
     WHERE NOT EXISTS (SELECT 1 FROM mvtmagasin m WHERE m.tag = trim(both '*' from c.code));
+
+-- Model sheet (002_FicheStockModele): the model's themes, the values of the lookup properties of the variants
+-- (property numero = n for CritPropriete<n>), and the photos of the slideshows, stored under their sequence number.
+CREATE TABLE theme (no_theme bigserial PRIMARY KEY, no_modele bigint, libelle text);
+CREATE TABLE critpropriete (no_critpropriete bigserial PRIMARY KEY, numero integer, libelle text);
+CREATE TABLE photo (no_photo bigserial PRIMARY KEY, no_diaporama bigint, image bytea);
+CREATE SEQUENCE diaporama_seq;

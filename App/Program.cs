@@ -13,7 +13,8 @@ namespace App
   import-budget <file> [<no_param_referencier>]  imports a budget file (fields placed by the referencier)
   mouvement <from store> <to store> <no_critmod>=<qty>... [lien=<no_mvtmagasin>...]
                               checks and saves a stock transfer
-  mouvement <no_mvtent>       shows a saved movement and its check codes";
+  mouvement <no_mvtent>       shows a saved movement and its check codes
+  modele <no_critmod>         opens the model sheet of that variant's model";
 
         [STAThread]
         static int Main(string[] args)
@@ -41,6 +42,8 @@ namespace App
                     return Import.Budget(args);
                 case "mouvement":
                     return Mouvement.Lancer(args);
+                case "modele":
+                    return Modele.Lancer(args, out form);
                 default:
                     Console.Error.WriteLine(Usage);
                     return 1;

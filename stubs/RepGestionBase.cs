@@ -52,12 +52,12 @@ namespace RepGestionBase
                 row(r);
         }
 
-        /// <summary>The same, the values given as parameters @p0, @p1….</summary>
+        /// <summary>The same, the values taken as parameters @p0, @p1…</summary>
         public void SQLReader(string sql, Action<SQLReaderResult> row, params object[] valeurs)
         {
             NpgsqlCommand cmd = Commande(sql);
             for (int i = 0; i < valeurs.Length; i++)
-                cmd.Parameters.AddWithValue("p" + i, valeurs[i]);
+                cmd.Parameters.AddWithValue("p" + i, valeurs[i] ?? DBNull.Value);
             foreach (SQLReaderResult r in Lire(cmd))
                 row(r);
         }
