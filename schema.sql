@@ -39,7 +39,7 @@ CREATE TABLE modele (
 CREATE TABLE critmod (
     no_critmod bigserial PRIMARY KEY, no_modele bigint, libelle text, tag text, zonage text, coderef text,
     no_saison bigint, no_collection bigint, no_niveau1 bigint, no_niveau2 bigint, no_niveau3 bigint, no_niveau4 bigint,
-    no_colisgrille bigint, vrac boolean NOT NULL DEFAULT false, pm boolean NOT NULL DEFAULT false, prixdif boolean NOT NULL DEFAULT false,
+    no_colisgrille bigint, vrac boolean NOT NULL DEFAULT false, pm boolean NOT NULL DEFAULT false,
     no_sequencephoto bigint, quarantaine integer NOT NULL DEFAULT 0);
 DO $$ BEGIN
     FOR i IN 1..60 LOOP EXECUTE format('ALTER TABLE modele ADD COLUMN propriete%s text', i); END LOOP;
