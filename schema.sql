@@ -48,3 +48,14 @@ END $$;
 CREATE TABLE article (
     no_article bigserial PRIMARY KEY, no_critmod bigint, no_magasin bigint, no_libtaille bigint,
     pa_hc numeric, pa numeric, pva numeric, pamp numeric, pvaht numeric, qsm integer NOT NULL DEFAULT 0);
+
+-- Classification screen (001_BaseSetup): the websites and a classification's catalogue data per website
+-- (siclassification), the taxes, the label layouts, and the photos of the slideshows stored under their sequence number.
+CREATE TABLE website (no_website bigserial PRIMARY KEY, code text, libelle text);
+CREATE TABLE siclassification (
+    no_siclassification bigserial PRIMARY KEY, no_classification bigint, no_website bigint, libelle text, description text,
+    summary text, ordre integer NOT NULL DEFAULT 0, no_sequencephoto bigint);
+CREATE TABLE groupe_taxe (no_groupe_taxe bigserial PRIMARY KEY, code text, libelle text);
+CREATE TABLE etiquette (no_etiquette bigserial PRIMARY KEY, code text, libelle text);
+CREATE TABLE photo (no_photo bigserial PRIMARY KEY, no_diaporama bigint, image bytea);
+CREATE SEQUENCE diaporama_seq;

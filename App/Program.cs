@@ -9,7 +9,9 @@ namespace App
     static class Program
     {
         internal const string Usage = @"usage: App.exe <command> [args]
-  ventes                      opens the NF525 sales form";
+  ventes                      opens the NF525 sales form
+  classification [<no> | new <no_parent>]
+                              opens the classification screen: in creation (under that parent), or on that classification";
 
         [STAThread]
         static int Main(string[] args)
@@ -33,6 +35,8 @@ namespace App
                 case "ventes":
                     form = new Ventes.ListeVentesNF525();
                     return 0;
+                case "classification":
+                    return Classification.Lancer(args, out form);
                 default:
                     Console.Error.WriteLine(Usage);
                     return 1;

@@ -52,6 +52,16 @@ namespace RepGestionBase
                 row(r);
         }
 
+        /// <summary>The same, the values taken as parameters @p0, @p1…</summary>
+        public void SQLReader(string sql, Action<SQLReaderResult> row, params object[] valeurs)
+        {
+            NpgsqlCommand cmd = Commande(sql);
+            for (int i = 0; i < valeurs.Length; i++)
+                cmd.Parameters.AddWithValue("p" + i, valeurs[i] ?? DBNull.Value);
+            foreach (SQLReaderResult r in Lire(cmd))
+                row(r);
+        }
+
         /// <summary>First column of the first row, or null.</summary>
         public object SQLReader(string sql)
         {

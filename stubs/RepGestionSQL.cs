@@ -1,6 +1,8 @@
 // Stand-in for the outside library RepGestionSQL (query results): SQLReaderResult hands one row to
 // a reader callback through a lenient DataReader (text for any value, numbers converted, 0/"" for NULL).
+// SQLDirectReader is the reader of a record's loading step: the contexts opened on it are closed with it.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 
 namespace RepGestionSQL
@@ -51,6 +53,19 @@ namespace RepGestionSQL
             if (v == null) return false;
             if (v is string s) return s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase);
             return Convert.ToBoolean(v, CultureInfo.InvariantCulture);
+        }
+    }
+
+    public class SQLDirectReader : IDisposable
+    {
+        private readonly List<IDisposable> _Contextes = new List<IDisposable>();
+
+        internal void Attacher(IDisposable contexte) { _Contextes.Add(contexte); }
+
+        public void Dispose()
+        {
+            foreach (IDisposable c in _Contextes) c.Dispose();
+            _Contextes.Clear();
         }
     }
 }
