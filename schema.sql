@@ -94,8 +94,17 @@ CREATE VIEW _view_code_guid AS SELECT no_code_guid, code FROM code_guid c
     WHERE NOT EXISTS (SELECT 1 FROM mvtmagasin m WHERE m.tag = trim(both '*' from c.code));
 
 -- Model sheet (002_FicheStockModele): the model's themes, the values of the lookup properties of the variants
--- (property numero = n for CritPropriete<n>), and the photos of the slideshows, stored under their sequence number.
+-- (property numero = n for CritPropriete<n>); the photos of the tiles are the slideshows' below.
 CREATE TABLE theme (no_theme bigserial PRIMARY KEY, no_modele bigint, libelle text);
 CREATE TABLE critpropriete (no_critpropriete bigserial PRIMARY KEY, numero integer, libelle text);
+
+-- Classification screen (001_BaseSetup): the websites and a classification's catalogue data per website
+-- (siclassification), the taxes, the label layouts, and the photos of the slideshows stored under their sequence number.
+CREATE TABLE website (no_website bigserial PRIMARY KEY, code text, libelle text);
+CREATE TABLE siclassification (
+    no_siclassification bigserial PRIMARY KEY, no_classification bigint, no_website bigint, libelle text, description text,
+    summary text, ordre integer NOT NULL DEFAULT 0, no_sequencephoto bigint);
+CREATE TABLE groupe_taxe (no_groupe_taxe bigserial PRIMARY KEY, code text, libelle text);
+CREATE TABLE etiquette (no_etiquette bigserial PRIMARY KEY, code text, libelle text);
 CREATE TABLE photo (no_photo bigserial PRIMARY KEY, no_diaporama bigint, image bytea);
 CREATE SEQUENCE diaporama_seq;

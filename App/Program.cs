@@ -14,7 +14,9 @@ namespace App
   mouvement <from store> <to store> <no_critmod>=<qty>... [lien=<no_mvtmagasin>...]
                               checks and saves a stock transfer
   mouvement <no_mvtent>       shows a saved movement and its check codes
-  modele <no_critmod>         opens the model sheet of that variant's model";
+  modele <no_critmod>         opens the model sheet of that variant's model
+  classification [<no> | new <no_parent>]
+                              opens the classification screen: in creation (under that parent), or on that classification";
 
         [STAThread]
         static int Main(string[] args)
@@ -44,6 +46,8 @@ namespace App
                     return Mouvement.Lancer(args);
                 case "modele":
                     return Modele.Lancer(args, out form);
+                case "classification":
+                    return Classification.Lancer(args, out form);
                 default:
                     Console.Error.WriteLine(Usage);
                     return 1;

@@ -16,7 +16,7 @@ namespace SqlPhotosCollection
 
     public delegate void StdDiaporamaEvent(Diaporama Source);
 
-    public partial class Diaporama : Panel
+    public class Diaporama : Panel
     {
         private long? _NoDiaporama;
 
@@ -31,6 +31,10 @@ namespace SqlPhotosCollection
         /// <summary>Largest side of a stored image, in pixels; 0 = no limit.</summary>
         public int PhotosSizeMax { get; set; }
         public string TitleDiaporamaByDefault { get; set; }
+        /// <summary>Priority of the photos' replication.</summary>
+        public RepCommon.Constantes.RepPriorities RepPriorities { get; set; }
+        /// <summary>Time each image is shown, in ms.</summary>
+        public int SlideTime { get; set; }
         /// <summary>An added image replaces the ones there.</summary>
         public bool OnePictureOnly { get; set; }
 

@@ -2,7 +2,7 @@
 // copies; nothing is drawn.
 namespace DesignProgress
 {
-    public partial class Traitment
+    public class Traitment
     {
     }
 }
