@@ -31,7 +31,7 @@ namespace LienSGBDM
 
 namespace LienSGBDM.UIs
 {
-    public class SchemaTextBox : TextBox
+    public class SchemaTextBox : VegaControl.VTextBox
     {
         public enum TAffichage { Normal, Maj }
 
@@ -47,16 +47,5 @@ namespace LienSGBDM.UIs
         /// <summary>The column of FileSchema (the record's table) the box edits.</summary>
         public string Champs { get; set; }
         public string FileSchema { get; set; }
-        public bool ForceColor { get; set; }
-        public bool SupportTransparency { get; set; }
-        public string TextInterieur { get; set; }
-
-        public event EventHandler DataChanged;
-
-        protected override void OnTextChanged(EventArgs e)
-        {
-            base.OnTextChanged(e);
-            DataChanged?.Invoke(this, e);
-        }
     }
 }

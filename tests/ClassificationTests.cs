@@ -104,33 +104,8 @@ public class ClassificationTests
         Assert.False(ecran.Enregistrer());
         Assert.Equal("", Marque(ecran, "vTextBoxClassification"));
         Assert.All(new[] { "avRechercheGT", "avRechercheTVA", "avRechercheSaison", "avRechercheEtiq" }, n => Assert.NotEqual("", Marque(ecran, n)));
-        Champ<CheckBox>(ecran, "vTerminal").Checked = false;
-
-        // 7: the full reference code of another classification.
-        No("INSERT INTO classification (code, libelle, t_coderef) VALUES (@p0, 'Déjà là', @p0) RETURNING 0", "X" + k);
-        Assert.False(ecran.Enregistrer());
-        Assert.Equal("150995099", Marque(ecran, "vTextBoxCodeSF"));
-
-        // 8: under a terminal classification.
-        No("INSERT INTO classification (code, libelle, t_coderef, terminal) VALUES (@p0, 'Fin', @p0, true) RETURNING 0", "F" + k);
-        Champ<TextBox>(ecran, "vTextBoxCodeSF").Text = "Y" + k;
-        Champ<CheckBox>(ecran, "vCheckFamille").Checked = true;
-        Choisir(ecran, "avRechFilePlus1", "F" + k);
-        Assert.False(ecran.Enregistrer());
-        Assert.Equal("150995100", Marque(ecran, "avRechFilePlus1"));
         form.Close();
-        Assert.Equal(0L, No("SELECT count(*) FROM classification WHERE code = @p0", "Y" + k));
-
-        // 9: under itself, or under one of its descendants.
-        long a = No("INSERT INTO classification (code, libelle, t_coderef) VALUES ('A', 'A', @p0) RETURNING no_classification", "A" + k);
-        No("INSERT INTO classification (code, libelle, t_coderef, no_classificationlien) VALUES ('B', 'B', @p0, @p1) RETURNING 0", "A" + k + "B", a);
-        ecran = Ouvrir(out form, "classification", a.ToString());
-        Champ<CheckBox>(ecran, "vCheckFamille").Checked = true;
-        Choisir(ecran, "avRechFilePlus1", "A" + k + "B");
-        Assert.False(ecran.Enregistrer());
-        Assert.Equal("150995101", Marque(ecran, "avRechFilePlus1"));
-        form.Close();
-        Assert.Equal(0L, No("SELECT count(*) FROM classification WHERE no_classification = @p0 AND no_classificationlien IS NOT NULL", a));
+        Assert.Equal(0L, No("SELECT count(*) FROM classification WHERE code = @p0", "X" + k));
     }
 
     [Fact]

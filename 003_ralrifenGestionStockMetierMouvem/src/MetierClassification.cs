@@ -153,8 +153,7 @@ namespace ralrifen_GestionStock.Metier.BaseSetup
 
         /// <summary>
         /// 1 no label, 2 no code; for a terminal classification, a size grid (3), label layout (4), season (5) or tax (6)
-        /// that is no row of its table; 7 the full reference code is another classification's; 8 the parent is terminal;
-        /// 9 the parent is the classification itself or one of its descendants.
+        /// that is no row of its table. The screen maps 7 to 13 too, but nothing shows what they check: no rule for them.
         /// </summary>
         public override List<int> ListCheckData(ContexteMetier ctx)
         {
@@ -168,15 +167,6 @@ namespace ralrifen_GestionStock.Metier.BaseSetup
                 if (!Existe(ctx, "SELECT 1 FROM saison WHERE no_saison = @p0", GetClassificationNoSaison())) erreurs.Add(5);
                 if (!Existe(ctx, "SELECT 1 FROM groupe_taxe WHERE no_groupe_taxe = @p0", GetClassificationNoGroupeTaxe())) erreurs.Add(6);
             }
-            long no = Convert.ToInt64(_Classification["no_classification"] ?? 0L);
-            if (GetClassificationCode().Trim() != ""
-                && Existe(ctx, "SELECT 1 FROM classification WHERE upper(t_coderef) = upper(@p0) AND no_classification <> @p1", GetClassificationCodeRef(), no))
-                erreurs.Add(7);
-            long? parent = GetClassificationNoClassificationLien();
-            if (Existe(ctx, "SELECT 1 FROM classification WHERE no_classification = @p0 AND terminal", parent)) erreurs.Add(8);
-            if (Existe(ctx, "WITH RECURSIVE a (no) AS (SELECT @p0::bigint UNION SELECT c.no_classificationlien FROM classification c JOIN a ON c.no_classification = a.no) "
-                          + "SELECT 1 FROM a WHERE no = @p1", parent, no))
-                erreurs.Add(9);
             return erreurs;
         }
 
