@@ -40,3 +40,6 @@ namespace RepCommon
         }
     }
 }
+
+// Imported by the model importer (IModeleNew), nothing used.
+namespace RepCommon.Haccess { class Vide { } }

@@ -307,3 +307,6 @@ namespace RepGestionBase.Replication
         }
     }
 }
+
+// Imported by the model importer (IModeleNew), nothing used.
+namespace RepGestionBase.Replication.Client { class Vide { } }

@@ -54,3 +54,9 @@ namespace RepGestionSQL
         }
     }
 }
+
+// Imported by the model importer (IModeleNew), which aliases IColumn_IData; nothing used.
+namespace RepGestionSQL.PresqlPartielle
+{
+    public interface IColumn_IData { }
+}

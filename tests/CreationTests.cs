@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using mellaNia.Importateur;
 using ralrifen_GestionStock.Metier.Mouvement;
 using RepGestionBase;
 using Xunit;

@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
+using mellaNia.Importateur;
 using RepGestionBase;
 using RepMetier;
 
 namespace ralrifen_GestionStock.Metier.Mouvement
 {
-    /// <summary>Kind of a barcode (code.type): supplier's code, own codings, generated EAN-13.</summary>
-    public enum TTypeDeCode { Code, Polaris, CodeBizarre, ean13 }
-
     /// <summary>
     /// The barcodes given to the sizes of variants: a row of code (the barcode) and its link critcode (variant, size).
     /// A barcode the variant's size already has is found, not added again; a new one is written when saved.

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using mellaNia.Importateur;
 using RepGestionBase;
 using RepGestionBase.Replication;
 using RepMetier;

@@ -1,0 +1,2 @@
+// Stand-in for the outside library PlugIns: imported by the model importer (IModeleNew), nothing used.
+namespace PlugIns { class Vide { } }

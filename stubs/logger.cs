@@ -1,0 +1,2 @@
+// Stand-in for the outside library logger: imported by the model importer (IModeleNew), nothing used.
+namespace logger { class Vide { } }
