@@ -73,3 +73,19 @@ CREATE TABLE budget (
 CREATE TABLE fichier_import (
     no_fichier_import bigserial PRIMARY KEY, nom text, typeimport integer, no_param_referencier bigint, lignes integer,
     dateimport timestamp NOT NULL DEFAULT now());
+
+-- 004 model import and creation (issues 7, 8: IModeleNew): the sizes of a grid, the staged models (modele = the JSON of
+-- StructureModele.ToJSON()), a model's sub-family code, and the classification's labels read when a model is loaded.
+CREATE TABLE libtaille (no_libtaille bigserial PRIMARY KEY, no_grille_taille bigint, libelle text, ordre integer NOT NULL DEFAULT 0);
+CREATE TABLE tmpmodele (
+    no_tmpmodele bigserial PRIMARY KEY, modele json, groupinsert text, datemodification timestamp, quarantaine integer NOT NULL DEFAULT 0,
+    no_critmod bigint, no_modele bigint, no_fournisseur bigint, no_classification bigint, no_collection bigint, no_marque bigint);
+CREATE TABLE ref_sous_famille (no_ref_sous_famille bigserial PRIMARY KEY, code_sous_famille text);
+CREATE TABLE ref_rfs_modele (no_ref_rfs_modele bigserial PRIMARY KEY, no_ref_sous_famille bigint, no_modele bigint);
+-- The labels of a classification and its parents, from the root.
+CREATE FUNCTION getnomclassification(bigint) RETURNS text[] LANGUAGE sql AS $$
+    WITH RECURSIVE p(lien, libelle, n) AS (SELECT no_classificationlien, libelle, 0 FROM classification WHERE no_classification = $1
+        UNION ALL SELECT c.no_classificationlien, c.libelle, p.n + 1 FROM classification AS c JOIN p ON c.no_classification = p.lien)
+    SELECT array_agg(libelle ORDER BY n DESC) FROM p $$;
+-- A classification's label: its code, then its labels.
+CREATE FUNCTION classLibelle(text, text) RETURNS text LANGUAGE sql AS $$ SELECT trim(coalesce($1, '') || ' ' || coalesce($2, '')) $$;

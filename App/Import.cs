@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using mellaNia.Importateur;
 using mellaNia.Utilitaire;
+using Newtonsoft.Json;
 using RepCommon;
 using RepGestionBase;
 using RepGestionBase.Replication;
@@ -72,6 +74,59 @@ namespace App
                         data.DataReader.GetString(2), data.DataReader.GetInt32(3), data.DataReader.GetString(4))), avant);
                 return 0;
             }
+        }
+
+        /// <summary>import-modeles &lt;file&gt; [&lt;no_param_referencier&gt;]: each model of the file staged in tmpmodele, or its staged row updated.</summary>
+        internal static int Modeles(string[] args)
+        {
+            long no;
+            if (args.Length < 2 || args.Length > 3 || !File.Exists(args[1]) || (args.Length == 3 && !long.TryParse(args[2], out no)))
+            {
+                Console.Error.WriteLine(Program.Usage);
+                return 1;
+            }
+            using (Import hote = new Import())
+            {
+                ContexteMetier ctx = hote.CreateContexteMetier(null);
+                string referencier = args.Length == 3 ? args[2] : ctx.UserParams.GetString("No_Param_Referencier");
+                return hote.Executer(new IModeleNew(hote, ctx.UserParams, OptionImp.Normal, referencier, false, ""), args[1]) ? 0 : 2;
+            }
+        }
+
+        /// <summary>creation-modele &lt;no_tmpmodele&gt;: the staged model created (IModeleNew.CreationModele); its messages and what it wrote printed.</summary>
+        internal static int CreationModele(string[] args)
+        {
+            long no = 0;
+            string json = null;
+            using (ContexteMetier ctx = new ContexteMetier())
+            {
+                if (args.Length == 2 && long.TryParse(args[1], out no))
+                    ctx.SQLReader("SELECT modele::text FROM tmpmodele WHERE no_tmpmodele = @p0", data => json = data.DataReader.GetString(0), no);
+                if (json == null)
+                {
+                    Console.Error.WriteLine(Program.Usage);
+                    return 1;
+                }
+                IModeleNew.StructureModele modele = JsonConvert.DeserializeObject<IModeleNew.StructureModele>(json);
+                foreach (string ligne in IModeleNew.CreationModele(ctx, modele, false).Split(new[] { "<br/>" }, StringSplitOptions.RemoveEmptyEntries))
+                    Console.WriteLine(ligne);
+                if (modele.No_CritMod == null)
+                    return 2;
+                Afficher(ctx, "Modèle {0} : {1} {2}", "SELECT no_modele, code_modele, libelle FROM modele WHERE no_modele = @p0", modele.No_Modele);
+                Afficher(ctx, "Variante {0} : {1} (prix multiples : {2})", "SELECT no_critmod, libelle, pm FROM critmod WHERE no_critmod = @p0", modele.No_CritMod);
+                Afficher(ctx, "Article magasin {0} taille {1} : pa {2} pv {3} pvht {4}", @"SELECT a.no_magasin, l.libelle, a.pa, a.pva, a.pvaht FROM article AS a
+                    LEFT JOIN libtaille AS l USING(no_libtaille) WHERE a.no_critmod = @p0 ORDER BY a.no_magasin, l.ordre", modele.No_CritMod);
+                Afficher(ctx, "Code-barre {0} taille {1}", @"SELECT co.code, l.libelle FROM critcode AS cc JOIN code AS co USING(no_code)
+                    LEFT JOIN libtaille AS l USING(no_libtaille) WHERE cc.no_critmod = @p0 ORDER BY l.ordre", modele.No_CritMod);
+                Afficher(ctx, "Disponibilité taille {0} : type {1} stock {2}", @"SELECT l.libelle, d.typedispo, d.stockfourn FROM disponibilite AS d
+                    LEFT JOIN libtaille AS l USING(no_libtaille) WHERE d.no_critmod = @p0 ORDER BY l.ordre", modele.No_CritMod);
+                return 0;
+            }
+        }
+
+        private static void Afficher(ContexteMetier ctx, string format, string sql, long? no)
+        {
+            ctx.SQLReader(sql, data => Console.WriteLine(format, Enumerable.Range(0, data.DataReader.FieldCount).Select(i => (object)data.DataReader.GetString(i)).ToArray()), no);
         }
     }
 }

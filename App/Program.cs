@@ -10,7 +10,9 @@ namespace App
     {
         internal const string Usage = @"usage: App.exe <command> [args]
   ventes                      opens the NF525 sales form
-  import-budget <file> [<no_param_referencier>]  imports a budget file (fields placed by the referencier)";
+  import-budget <file> [<no_param_referencier>]  imports a budget file (fields placed by the referencier)
+  import-modeles <file> [<no_param_referencier>]  stages each model of a file in tmpmodele (or updates its staged row)
+  creation-modele <no_tmpmodele>  creates the staged model: model, variant, articles, barcodes, availabilities";
 
         [STAThread]
         static int Main(string[] args)
@@ -36,6 +38,10 @@ namespace App
                     return 0;
                 case "import-budget":
                     return Import.Budget(args);
+                case "import-modeles":
+                    return Import.Modeles(args);
+                case "creation-modele":
+                    return Import.CreationModele(args);
                 default:
                     Console.Error.WriteLine(Usage);
                     return 1;

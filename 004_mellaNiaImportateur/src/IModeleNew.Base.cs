@@ -138,21 +138,24 @@ namespace mellaNia.Importateur
             return _InfoImportation[champ].Champ;
         }
 
+        /// <summary>A price of the line, 0 when it gives none.</summary>
         private decimal? Prix(ChampDImportation champ)
         {
-            return Champ(champ) == "" ? (decimal?)null : _InfoImportation[champ].ChampNumeric;
+            return _InfoImportation[champ].ChampNumeric;
         }
 
-        /// <summary>The row of that table whose column is the file's text (case ignored); No stays null when there is none.</summary>
+        /// <summary>
+        /// The row of that table whose column is the file's text (case ignored; an empty text finds the row of empty label, as
+        /// the levels of a variant without them); No stays null when there is none.
+        /// </summary>
         private GroupRef Reference(ContexteMetier ctx, string table, string colonne, ChampDImportation champ)
         {
             GroupRef g = new GroupRef { LibelleFourn = Champ(champ) };
-            if (g.LibelleFourn != "")
-                ctx.SQLReader(string.Format("SELECT no_{0}, {1} FROM {0} WHERE lower({1}) = lower(@p0) ORDER BY 1 LIMIT 1", table, colonne), data =>
-                {
-                    g.No = data.DataReader.GetInt64(0);
-                    g.LibellePolaris = data.DataReader.GetString(1);
-                }, g.LibelleFourn);
+            ctx.SQLReader(string.Format("SELECT no_{0}, {1} FROM {0} WHERE lower({1}) = lower(@p0) ORDER BY 1 LIMIT 1", table, colonne), data =>
+            {
+                g.No = data.DataReader.GetInt64(0);
+                g.LibellePolaris = data.DataReader.GetString(1);
+            }, g.LibelleFourn);
             return g;
         }
 
@@ -256,10 +259,10 @@ namespace mellaNia.Importateur
             _LoadModele(ctx, m.No_Modele.Value, m);
             ctx.SQLReader("SELECT pa_hc, pa, pva, pvaht FROM article WHERE no_critmod = @p0 AND no_magasin = @p1 ORDER BY no_article LIMIT 1", data =>
             {
-                m.PCF = m.PCF ?? data.DataReader.GetDecimal(0);
-                m.PA_Reel = m.PA_Reel ?? data.DataReader.GetDecimal(1);
-                m.Pv = m.Pv ?? data.DataReader.GetDecimal(2);
-                m.PvHT = m.PvHT ?? data.DataReader.GetDecimal(3);
+                m.PCF = ZeroToNull(m.PCF) ?? data.DataReader.GetDecimal(0);
+                m.PA_Reel = ZeroToNull(m.PA_Reel) ?? data.DataReader.GetDecimal(1);
+                m.Pv = ZeroToNull(m.Pv) ?? data.DataReader.GetDecimal(2);
+                m.PvHT = ZeroToNull(m.PvHT) ?? data.DataReader.GetDecimal(3);
             }, noCritMod, noMagasin);
         }
 
@@ -368,7 +371,8 @@ namespace mellaNia.Importateur
         {
             public string Taille = "", Gencod = "", GencodBis = "", TailleFour = "";
             public Dictionary<string, CdeMagasin> _CdeMagasins = new Dictionary<string, CdeMagasin>();
-            public decimal? PCF, Pv, PvHT, PA_Reel;
+            /// <summary>0 = the model's price.</summary>
+            public decimal? PCF = 0, Pv = 0, PvHT = 0, PA_Reel = 0;
             public int TypeDispo, TypeDispoPack;
             public DateTime? DateDispo, DateDispoPack, DateMEP;
             public int? StockFourn = 0;

@@ -262,7 +262,7 @@ WHERE no_modele = '{0}' and code_sous_famille is not null", stModele.No_Modele),
 
 					//gere la classification RFS
 					if (_AModifier(stModele.Classification.No) && _InfoImportation[OptionImportion.CrontroleRFS].TBool == TBool.False)
-                        critere.AppendFormat(" AND (t.modele->'Classication'->>'No') = '{0}'", stModele.Classification.No ?? 16384);
+                        critere.AppendFormat(" AND (t.modele->'Classification'->>'No') = '{0}'", stModele.Classification.No ?? 16384);
 
 					if (this._InfoImportation[OptionImportion.CrontroleNiv1].TBool == TBool.False)
 						critere.AppendFormat(" AND (t.modele->'Niveau1'->>'LibelleFourn') = '{0}' ", StringSQL.AddSlash(stModele.Niveau1?.LibelleFourn ?? ""));
