@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using RepCommon;
 using RepGestionBase;
 using RepGestionBase.Replication;
-using RepGestionSQL;
 using TemplateObjet;
 using TemplateObjet.ParamsControl;
 
