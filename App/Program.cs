@@ -16,7 +16,9 @@ namespace App
   mouvement <no_mvtent>       shows a saved movement and its check codes
   modele <no_critmod>         opens the model sheet of that variant's model
   classification [<no> | new <no_parent>]
-                              opens the classification screen: in creation (under that parent), or on that classification";
+                              opens the classification screen: in creation (under that parent), or on that classification
+  import-modeles <file> [<no_param_referencier>]  stages each model of a file in tmpmodele (or updates its staged row)
+  creation-modele <no_tmpmodele>  creates the staged model: model, variant, articles, barcodes, availabilities";
 
         [STAThread]
         static int Main(string[] args)
@@ -48,6 +50,10 @@ namespace App
                     return Modele.Lancer(args, out form);
                 case "classification":
                     return Classification.Lancer(args, out form);
+                case "import-modeles":
+                    return Import.Modeles(args);
+                case "creation-modele":
+                    return Import.CreationModele(args);
                 default:
                     Console.Error.WriteLine(Usage);
                     return 1;

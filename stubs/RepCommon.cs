@@ -51,3 +51,5 @@ namespace RepCommon
 
 // Namespaces MetierMvt.cs imports, nothing used from them.
 namespace RepCommon.Interfaces.Global { class Vide { } }
+// Imported by the model importer (IModeleNew), nothing used.
+namespace RepCommon.Haccess { class Vide { } }

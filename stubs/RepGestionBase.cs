@@ -313,3 +313,5 @@ namespace RepGestionBase.DataManager { class Vide { } }
 namespace RepGestionBase.Metadata { class Vide { } }
 namespace RepGestionBase.Tokens { class Vide { } }
 namespace RepGestionBase.Views.Internal { class Vide { } }
+// Imported by the model importer (IModeleNew), nothing used.
+namespace RepGestionBase.Replication.Client { class Vide { } }

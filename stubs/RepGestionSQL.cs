@@ -73,3 +73,8 @@ namespace RepGestionSQL
 // Namespaces MetierMvt.cs imports, nothing used from them.
 namespace RepGestionSQL.Charges { class Vide { } }
 namespace RepGestionSQL.DataManager { class Vide { } }
+// Imported by the model importer (IModeleNew), which aliases IColumn_IData; nothing used.
+namespace RepGestionSQL.PresqlPartielle
+{
+    public interface IColumn_IData { }
+}

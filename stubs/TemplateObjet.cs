@@ -1,6 +1,6 @@
 // Stand-in for the outside library TemplateObjet (user settings and progress objects).
 // IParamsValues reads the user's settings from the table parametre_user (nom, valeur); a missing name gives
-// 0, "" or false. ProgressTraitment keeps the steps of a treatment; nothing is drawn.
+// 0, "" or false. ProgressTraitment keeps the steps of a treatment; nothing is drawn. FormatString: cell texts, numbers.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -136,10 +136,18 @@ namespace TemplateObjet.ParamsControl
 
 namespace TemplateObjet.API
 {
-    public static partial class FormatString
+    public static class FormatString
     {
         /// <summary>The text of a cell as it is shown: trimmed, "" for none.</summary>
         public static string Style(string s) => (s ?? "").Trim();
+
+        /// <summary>True when the text reads as a number, in the user's culture or with a point as decimal separator.</summary>
+        public static bool IsNumeric(string s)
+        {
+            decimal d;
+            return decimal.TryParse(s, NumberStyles.Number, CultureInfo.CurrentCulture, out d)
+                || decimal.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out d);
+        }
     }
 }
 
