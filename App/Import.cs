@@ -55,16 +55,12 @@ namespace App
         /// <summary>import-budget &lt;file&gt; [&lt;no_param_referencier&gt;] (by default the user's setting No_Param_Referencier).</summary>
         internal static int Budget(string[] args)
         {
-            long no;
-            if (args.Length < 2 || args.Length > 3 || !File.Exists(args[1]) || (args.Length == 3 && !long.TryParse(args[2], out no)))
-            {
-                Console.Error.WriteLine(Program.Usage);
+            if (!ArgumentsValides(args))
                 return 1;
-            }
             using (Import hote = new Import())
             {
                 ContexteMetier ctx = hote.CreateContexteMetier(null);
-                string referencier = args.Length == 3 ? args[2] : ctx.UserParams.GetString("No_Param_Referencier");
+                string referencier = Referencier(args, ctx);
                 object avant = ctx.SQLReader("SELECT coalesce(max(no_budget), 0) FROM budget");
                 if (!hote.Executer(new IBudget(hote, ctx.UserParams, OptionImp.Normal, referencier, false, ""), args[1]))
                     return 2;
@@ -79,18 +75,30 @@ namespace App
         /// <summary>import-modeles &lt;file&gt; [&lt;no_param_referencier&gt;]: each model of the file staged in tmpmodele, or its staged row updated.</summary>
         internal static int Modeles(string[] args)
         {
-            long no;
-            if (args.Length < 2 || args.Length > 3 || !File.Exists(args[1]) || (args.Length == 3 && !long.TryParse(args[2], out no)))
-            {
-                Console.Error.WriteLine(Program.Usage);
+            if (!ArgumentsValides(args))
                 return 1;
-            }
             using (Import hote = new Import())
             {
                 ContexteMetier ctx = hote.CreateContexteMetier(null);
-                string referencier = args.Length == 3 ? args[2] : ctx.UserParams.GetString("No_Param_Referencier");
+                string referencier = Referencier(args, ctx);
                 return hote.Executer(new IModeleNew(hote, ctx.UserParams, OptionImp.Normal, referencier, false, ""), args[1]) ? 0 : 2;
             }
+        }
+
+        /// <summary>&lt;file&gt; [&lt;no_param_referencier&gt;] of an import command; else the usage is printed.</summary>
+        private static bool ArgumentsValides(string[] args)
+        {
+            long no;
+            if (args.Length >= 2 && args.Length <= 3 && File.Exists(args[1]) && (args.Length == 2 || long.TryParse(args[2], out no)))
+                return true;
+            Console.Error.WriteLine(Program.Usage);
+            return false;
+        }
+
+        /// <summary>The referencier given, by default the user's setting No_Param_Referencier.</summary>
+        private static string Referencier(string[] args, ContexteMetier ctx)
+        {
+            return args.Length == 3 ? args[2] : ctx.UserParams.GetString("No_Param_Referencier");
         }
 
         /// <summary>creation-modele &lt;no_tmpmodele&gt;: the staged model created (IModeleNew.CreationModele); its messages and what it wrote printed.</summary>
