@@ -2,7 +2,6 @@ using System.IO;
 using System.Windows.Forms;
 using mellaNia.Importateur;
 using mellaNia.Utilitaire;
-using Npgsql;
 using RepGestionBase;
 using App;
 using Xunit;
@@ -10,15 +9,7 @@ using Xunit;
 /// <summary>The budget import (IBudget on Extracteur) through its console host. Keys 9601-9699, referencier 96.</summary>
 public class ImportTests
 {
-    static object Sql(string sql)
-    {
-        using (NpgsqlConnection c = new NpgsqlConnection(ContexteMetier.ChaineDeConnexion))
-        {
-            c.Open();
-            using (NpgsqlCommand cmd = new NpgsqlCommand(sql, c))
-                return cmd.ExecuteScalar();
-        }
-    }
+    static object Sql(string sql) => Bd.Valeur(sql);
 
     /// <summary>Fresh references and referencier 96 (collection;supplier;classification;qty;amount); the file's lines written.</summary>
     static string Prepare(params string[] lignes)

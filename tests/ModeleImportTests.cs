@@ -6,25 +6,13 @@ using System.Windows.Forms;
 using App;
 using mellaNia.Importateur;
 using mellaNia.Utilitaire;
-using Npgsql;
 using RepGestionBase;
 using Xunit;
 
 /// <summary>The model import (IModeleNew: staging in tmpmodele) and the creation of a staged model. Keys 9701-9799, referencier 97.</summary>
 public class ModeleImportTests
 {
-    static object Sql(string sql)
-    {
-        using (NpgsqlConnection c = new NpgsqlConnection(ContexteMetier.ChaineDeConnexion))
-        {
-            c.Open();
-            using (NpgsqlCommand cmd = new NpgsqlCommand(sql, c))
-            {
-                object v = cmd.ExecuteScalar();
-                return v is DBNull ? null : v;
-            }
-        }
-    }
+    static object Sql(string sql) => Bd.Valeur(sql);
 
     static string U() => Guid.NewGuid().ToString("N").Substring(0, 8);
 

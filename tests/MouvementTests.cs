@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using App;
-using Npgsql;
 using ralrifen_GestionStock.Metier.Mouvement;
 using RepGestionBase;
 using Xunit;
@@ -128,23 +127,5 @@ public class MouvementTests
         Sql("INSERT INTO parametre_user VALUES (@p0, @p1) ON CONFLICT (nom) DO UPDATE SET valeur = @p1", nom, valeur);
     }
 
-    private static List<object[]> Sql(string sql, params object[] p)
-    {
-        using (NpgsqlConnection cn = new NpgsqlConnection(ContexteMetier.ChaineDeConnexion))
-        using (NpgsqlCommand cmd = new NpgsqlCommand(sql, cn))
-        {
-            cn.Open();
-            for (int i = 0; i < p.Length; i++)
-                cmd.Parameters.AddWithValue("p" + i, p[i]);
-            List<object[]> lignes = new List<object[]>();
-            using (NpgsqlDataReader r = cmd.ExecuteReader())
-                while (r.Read())
-                {
-                    object[] v = new object[r.FieldCount];
-                    r.GetValues(v);
-                    lignes.Add(v.Select(x => x is System.DBNull ? null : x).ToArray());
-                }
-            return lignes;
-        }
-    }
+    private static List<object[]> Sql(string sql, params object[] p) => Bd.Lignes(sql, p);
 }
