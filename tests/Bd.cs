@@ -3,6 +3,9 @@ using System.Linq;
 using Npgsql;
 using RepGestionBase;
 
+// The tests share one base and the signed-in user's settings: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>Test data straight through Npgsql: the rows of every statement (values as parameters @p0…), NULL as null.</summary>
 static class Bd
 {
