@@ -50,7 +50,18 @@ namespace mellaNia.Utilitaire
         public abstract TImp TypeImport { get; }
         protected abstract void Init(ProgressTraitment source);
         protected abstract void Import(ProgressTraitment source, int cpt, string ligne);
-        protected abstract void Fin(ProgressTraitment source);
+        /// <summary>After the lines: with errors nothing is written; a graphical host writes at once.</summary>
+        protected virtual void Fin(ProgressTraitment source)
+        {
+            if (CptError != 0)
+            {
+                _ToBeContinue = false;
+                return;
+            }
+            if (_IExtracteur.Graphique)
+                Enregistrement(source);
+        }
+
         public abstract void Enregistrement(ProgressTraitment source);
 
         /// <summary>Reads the file: Init, Import for each line with its fields set, Fin. True when the writing may follow.</summary>

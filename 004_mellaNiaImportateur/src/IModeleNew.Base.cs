@@ -158,17 +158,6 @@ namespace mellaNia.Importateur
             return g;
         }
 
-        protected override void Fin(ProgressTraitment Source)
-        {
-            if (CptError != 0)
-            {
-                _ToBeContinue = false;
-                return;
-            }
-            if (_IExtracteur.Graphique)
-                Enregistrement(Source);
-        }
-
         /// <summary>Each model looked for in the base and staged (or its staged row updated); then the file recorded.</summary>
         public override void Enregistrement(ProgressTraitment Source)
         {
