@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Npgsql;
 using ralrifen_GestionStock.Metier.Mouvement;
 using RepGestionBase;
 using RepMetier;
@@ -48,15 +47,9 @@ namespace App
                 mvt.Sauvegarde(ctx, true);
                 Console.WriteLine("mvtent {0}", mvt.GetMvtEnt()["no_mvtent"]);
                 Ecrire(mvt);
-                using (NpgsqlConnection cn = new NpgsqlConnection(ContexteMetier.ChaineDeConnexion))
-                using (NpgsqlCommand cmd = new NpgsqlCommand("SELECT no_mvtmagasinref, no_mvtmagasinvers FROM mvtmagasinlien WHERE no_mvtmagasinvers = ANY(@p) ORDER BY 1, 2", cn))
-                {
-                    cn.Open();
-                    cmd.Parameters.AddWithValue("p", mvt.GetMvtMagasins().Select(m => (long)m["no_mvtmagasin"]).ToArray());
-                    using (NpgsqlDataReader r = cmd.ExecuteReader())
-                        while (r.Read())
-                            Console.WriteLine("mvtmagasinlien {0} -> {1}", r.GetInt64(0), r.GetInt64(1));
-                }
+                ctx.SQLReader("SELECT no_mvtmagasinref, no_mvtmagasinvers FROM mvtmagasinlien WHERE no_mvtmagasinvers = ANY(@p0) ORDER BY 1, 2",
+                    data => Console.WriteLine("mvtmagasinlien {0} -> {1}", data.DataReader.GetInt64(0), data.DataReader.GetInt64(1)),
+                    mvt.GetMvtMagasins().Select(m => (long)m["no_mvtmagasin"]).ToArray());
                 return 0;
             }
         }

@@ -45,14 +45,7 @@ namespace RepGestionBase
             return new NpgsqlCommand(sql, _Connexion, _Transaction?.Transaction);
         }
 
-        /// <summary>Calls row once per result row. The rows are read first, so row may query again.</summary>
-        public void SQLReader(string sql, Action<SQLReaderResult> row)
-        {
-            foreach (SQLReaderResult r in Lire(Commande(sql)))
-                row(r);
-        }
-
-        /// <summary>The same, the values taken as parameters @p0, @p1…</summary>
+        /// <summary>Calls row once per result row, the values taken as parameters @p0, @p1…. The rows are read first, so row may query again.</summary>
         public void SQLReader(string sql, Action<SQLReaderResult> row, params object[] valeurs)
         {
             NpgsqlCommand cmd = Commande(sql);

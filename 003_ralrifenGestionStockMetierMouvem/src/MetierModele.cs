@@ -30,8 +30,11 @@ namespace ralrifen_GestionStock.Metier.Mouvement
         {
             object no_modele = ctx.SQLReader(string.Format("SELECT no_modele FROM critmod WHERE no_critmod = {0}", NoCritMod));
             MetierModele metier = new MetierModele();
-            if (no_modele != null) metier.Load(ctx, Convert.ToInt64(no_modele));
-            if (no_modele != null) metier.LireLibelles(ctx);
+            if (no_modele != null)
+            {
+                metier.Load(ctx, Convert.ToInt64(no_modele));
+                metier.LireLibelles(ctx);
+            }
             return metier;
         }
 
