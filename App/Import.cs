@@ -65,7 +65,7 @@ namespace App
                 if (!hote.Executer(new IBudget(hote, ctx.UserParams, OptionImp.Normal, referencier, false, ""), args[1]))
                     return 2;
                 ctx.SQLReader(@"SELECT c.libelle, f.nom, cl.t_coderef, b.qte, b.montant FROM budget b JOIN collection c USING (no_collection)
-                    JOIN fournisseur f USING (no_fournisseur) JOIN classification cl USING (no_classification) WHERE b.no_budget > @p0 ORDER BY b.no_budget",
+                    LEFT JOIN fournisseur f USING (no_fournisseur) LEFT JOIN classification cl USING (no_classification) WHERE b.no_budget > @p0 ORDER BY b.no_budget",
                     data => hote.Message(string.Format("Budget {0} / {1} / {2} : {3} pour {4}", data.DataReader.GetString(0), data.DataReader.GetString(1),
                         data.DataReader.GetString(2), data.DataReader.GetInt32(3), data.DataReader.GetString(4))), avant);
                 return 0;

@@ -26,7 +26,7 @@ public class ImportTests
         return fichier;
     }
 
-    static string Budgets() => (string)Sql(@"SELECT coalesce(string_agg(no_collection || '/' || no_fournisseur || '/' || no_classification
+    static string Budgets() => (string)Sql(@"SELECT coalesce(string_agg(no_collection || '/' || concat(no_fournisseur) || '/' || concat(no_classification)
         || ':' || qte || ':' || montant, ' ' ORDER BY no_budget), '') FROM budget WHERE no_collection BETWEEN 9601 AND 9699");
 
     static Import Importer(string fichier)
@@ -51,11 +51,12 @@ public class ImportTests
     public void ReferenceInconnueAvertieEtSansBudget()
     {
         string fichier = Prepare("Bud Ete;Bud Inconnu;bud-rob;1;10", "Bud Absente;Bud Dupont;bud-rob;2;20", "Bud Ete;Bud Dupont;bud-xxx;3;30",
-            "Bud Ete;Bud Dupont;bud-pan;4;40");
+            "Bud Ete;Bud Dupont;bud-pan;4;40", "Bud Ete;;bud-rob;5;50", "Bud Ete;Bud Dupont;;6;60");
         using (Import hote = Importer(fichier))
             Assert.Equal(new[] { "Traitement des Budgets", "ATTENTION : Le fournisseur Bud Inconnu n'existe pas",
                 "ATTENTION : La collection Bud Absente n'existe pas", "ATTENTION : La classification bud-xxx n'existe pas" }, hote.Lignes);
-        Assert.Equal("9601/9601/9602:4:40", Budgets());
+        // An empty supplier or classification is no fault: the budget is written without it.
+        Assert.Equal("9601/9601/9602:4:40 9601//9601:5:50 9601/9601/:6:60", Budgets());
     }
 
     [Fact]

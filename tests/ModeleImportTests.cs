@@ -50,18 +50,21 @@ public class ModeleImportTests
     {
         string r = "R" + U(), j = "J" + U(), b = "B" + U();
         string[] lignes = { L(r, "mod bleu", "S", b + "1", "49.90", 9701, 2), L(r, "mod bleu", "M", b + "2", "49.90", 9701, 3),
-            L(r, "mod bleu", "L", b + "3", "54.90", 9702, 1), L(j, "mod rouge", "S", "", "29.90", 9701, 4), L(j, "mod rouge", "M", "", "29.90", 9701, 0) };
+            L(r, "mod bleu", "L", b + "3", "54.90", 9702, 1), L(j, "mod rouge", "S", "", "29.90", 9701, 4), L(j, "mod rouge", "M", "", "29.90", 9701, 0),
+            L(j, "mod rouge", "S", "", "29.90", 9702, 5) };
         Form form;
         Assert.Equal(0, App.Program.Lancer(new[] { "import-modeles", Fichier(lignes), "97" }, out form));
         Assert.Equal(Groupe + "|9701|9701|9701|3", Staged("groupinsert || '|' || no_classification || '|' || no_collection || '|' || no_marque || '|' || json_array_length(modele->'Tailles')", r));
         Assert.Equal("2", Staged("json_array_length(modele->'Tailles')", j));
 
-        // Again, J's show-room quantity changed: both staged rows are found (R by barcode, J by its references) and updated.
+        // Again, J's show-room quantity changed: both staged rows are found (R by barcode, J by its references) and updated;
+        // J's staged size M and store 9702, not in this file, are kept.
         Sql($"UPDATE tmpmodele SET groupinsert = 'ancien' WHERE modele->>'Code_Modele' IN ('{r}', '{j}')");
         lignes[3] = L(j, "mod rouge", "S", "", "29.90", 9701, 7);
-        Assert.Equal(0, App.Program.Lancer(new[] { "import-modeles", Fichier(lignes), "97" }, out form));
+        Assert.Equal(0, App.Program.Lancer(new[] { "import-modeles", Fichier(lignes.Take(4).ToArray()), "97" }, out form));
         Assert.Equal("1", Staged("count(*)", r));
-        Assert.Equal("1|" + Groupe + "|7", Staged("count(*) || '|' || min(groupinsert) || '|' || min(modele->'Tailles'->0->'_CdeMagasins'->'9701'->>'Qte')", j));
+        Assert.Equal("1|" + Groupe + "|7|5|2", Staged("count(*) || '|' || min(groupinsert) || '|' || min(modele->'Tailles'->0->'_CdeMagasins'->'9701'->>'Qte')"
+            + " || '|' || min(modele->'Tailles'->0->'_CdeMagasins'->'9702'->>'Qte') || '|' || min(json_array_length(modele->'Tailles'))", j));
         Assert.Equal(1, App.Program.Lancer(new[] { "import-modeles" }, out form));
     }
 
@@ -102,6 +105,13 @@ public class ModeleImportTests
             Assert.Equal($"Modification du groupe : A{u} Libelle A{u}", hote.Lignes[1]);
         }
         Assert.Equal($"1|{Groupe}|6", Staged("count(*) || '|' || min(groupinsert) || '|' || min(modele->'Tailles'->0->'_CdeMagasins'->'9701'->>'Qte')", "A" + u));
+
+        // A photo sequence already given is kept when the variant has one in the base.
+        Sql($"UPDATE critmod SET no_sequencephoto = 97001 WHERE no_critmod = {v1}");
+        IModeleNew.StructureModele donne = new IModeleNew.StructureModele { No_SequencePhoto = 97002 };
+        using (ContexteMetier ctx = new ContexteMetier())
+            IModeleNew._LoadCrimod(ctx, v1, donne);
+        Assert.Equal(97002L, donne.No_SequencePhoto);
     }
 
     [Fact]

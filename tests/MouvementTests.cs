@@ -90,6 +90,14 @@ public class MouvementTests
                 Sql("SELECT no_mvtmagasinref, no_mvtmagasinvers FROM mvtmagasinlien WHERE no_mvtmagasinvers = ANY(@p0) ORDER BY 1",
                     entetes.Select(r => (long)r[0]).ToArray()));
             Assert.Contains(new[] { "3001", "3002" }, ctx.Envois);
+
+            // An emission with no reception header in the same save: saved, with no pair to link.
+            MetierMvt seule = new MetierMvt(ctx.UserParams);
+            seule.SetMvtEntTypeEntConfiguration(TypeRealMvt.EmissionStock);
+            seule.AddMvtDet(seule.AddMvtLig(seule.AddMvtMagasin(3001, 3002, TypeRealMvt.EmissionStock, -1), 30001), 3);
+            seule.Sauvegarde(ctx, true);
+            long e = (long)seule.GetMvtMagasins().Single()["no_mvtmagasin"];
+            Assert.Equal(0L, Sql("SELECT count(*) FROM mvtmagasinlien WHERE @p0 IN (no_mvtmagasinref, no_mvtmagasinvers)", e)[0][0]);
         }
     }
 

@@ -324,8 +324,9 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                     foreach (InfomagasinLien infoMagasinLien in _DicMagasinLien.Values)
                     {
                         // The receiving header takes its linked value from the emitting header of
-                        // the same pair.
-                        infoMagasinLien.MvtMagasinR.SetPointeurMemoireAutoCalcul(infoMagasinLien.MvtMagasinE, 0, "64");
+                        // the same pair; a header alone in this save has no pair.
+                        if (infoMagasinLien.MvtMagasinE != null && infoMagasinLien.MvtMagasinR != null)
+                            infoMagasinLien.MvtMagasinR.SetPointeurMemoireAutoCalcul(infoMagasinLien.MvtMagasinE, 0, "64");
                     }
 
                     // Empty headers are deleted after pairing, so they never enter a pair.
@@ -362,7 +363,9 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                     {
                         // After the save and before the commit, one mvtmagasinlien row is written
                         // per pair. It is sent to replication for both the sending and the
-                        // receiving store.
+                        // receiving store. A header with no other side has nothing to link.
+                        if (lien.MvtMagasinE == null || lien.MvtMagasinR == null)
+                            continue;
                         TClassTable mvtlien = new TClassTable(new Ref_MvtMagasinLien(), _ContexteCMetier);
 
                         mvtlien.SetPointeurMemoire(lien.MvtMagasinE, "no_mvtmagasinref", "no_mvtmagasin");

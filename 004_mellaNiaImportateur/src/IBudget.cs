@@ -76,6 +76,7 @@ namespace mellaNia.Importateur
             if (!_budget.ContainsKey(code))
             {
                 _budget.Add(code, budget);
+                _Cpt++;
             }
             else
             {
@@ -133,7 +134,7 @@ namespace mellaNia.Importateur
                     IExtracteur.Warning(LoadPack.StringFormat("La classification {0} n'existe pas", b.Value.Classification));
                 }
 
-                if (b.Value.NoCollection.HasValue && b.Value.NoFournisseur.HasValue && b.Value.NoClassification.HasValue)
+                if (b.Value.NoCollection.HasValue && (b.Value.NoFournisseur.HasValue || b.Value.Fournisseur == "") && (b.Value.NoClassification.HasValue || b.Value.Classification == ""))
                 {
                     Instructions.Add(MetierBudget.GetInstruction(b.Value.NoCollection.Value, b.Value.NoFournisseur, b.Value.NoClassification, b.Value.Qte, b.Value.Montant));
                 }

@@ -60,8 +60,8 @@ namespace mellaNia.Importateur
                     {
                         contextemetier.SQLReader(string.Format("SELECT no_groupe_taxe, no_etiquette FROM sous_famille WHERE no_sous_famille = '{0}'", stModele.Classification.No), delegate(SQLReaderResult data)
                         {
-                            text3 = data.DataReader.GetString(0);
-                            text2 = data.DataReader.GetString(1);
+                            text3 = data.DataReader.IsDBNull(0) ? "" : data.DataReader.GetString(0);
+                            text2 = data.DataReader.IsDBNull(1) ? "" : data.DataReader.GetString(1);
                         });
                     }
                     if (text3 == "")
@@ -238,12 +238,12 @@ namespace mellaNia.Importateur
                         if (typePropriete2 == TypePropriete.Montant)
                         {
                             string text7 = stModele.ProprieteCritmod[(int)(b2 - 1)];
-                            critmod.SetPropriete(b2, "", true);
+                            critmod.SetPropriete(b2, "", false);
                             if (text7 != null && text7 != "" && FormatString.IsNumeric(text7))
                             {
                                 text7 = text7.Replace(NumberFormatInfo.CurrentInfo.CurrencyGroupSeparator, "").Trim();
                                 text7 = text7.Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator);
-                                critmod.SetPropriete(b2, Convert.ToDecimal(text7).ToString(), true);
+                                critmod.SetPropriete(b2, Convert.ToDecimal(text7).ToString(), false);
                             }
                         }
                         else if (typePropriete2 == TypePropriete.Caractere || typePropriete2 == TypePropriete.HTML)
@@ -252,7 +252,7 @@ namespace mellaNia.Importateur
                         }
                         else
                         {
-                            critmod.SetPropriete(b2, stModele.ProprieteCritmod[(int)(b2 - 1)], true);
+                            critmod.SetPropriete(b2, stModele.ProprieteCritmod[(int)(b2 - 1)], false);
                         }
                     }
                     if (!string.IsNullOrEmpty(stModele.GrilleCollis.LibelleFourn))

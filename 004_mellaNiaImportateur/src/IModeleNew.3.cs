@@ -377,7 +377,7 @@ namespace mellaNia.Importateur
                     // A supplied photo sequence is kept only if the database value is not null.
                     // Otherwise the field is cleared, including a value that was already set.
                     if (!data.DataReader.IsDBNull(index) && !modele.No_SequencePhoto.HasValue) modele.No_SequencePhoto = data.DataReader.GetInt64(index);
-                    else modele.No_SequencePhoto = null;
+                    else if (data.DataReader.IsDBNull(index)) modele.No_SequencePhoto = null;
                     index++;
                     // The list of stores is always reset, and Pm is cleared for every loaded
                     // variant.

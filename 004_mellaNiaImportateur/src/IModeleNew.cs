@@ -27,9 +27,9 @@ namespace mellaNia.Importateur
 			List<String> ListGencod = new List<String>();
             foreach (structureTaille Taille in stModele._Tailles.Values)
             {
-                if (ListGencod.IndexOf(Taille.Gencod) < 1)
+                if (ListGencod.IndexOf(Taille.Gencod) < 0)
                     ListGencod.Add(Taille.Gencod);
-                if(Taille.GencodBis != "" && ListGencod.IndexOf(Taille.GencodBis) <1)
+                if(Taille.GencodBis != "" && ListGencod.IndexOf(Taille.GencodBis) <0)
                     ListGencod.Add(Taille.GencodBis );
             }
 			List<Int64 > ListNo_critmod = null;
@@ -243,7 +243,7 @@ WHERE no_modele = '{0}' and code_sous_famille is not null", stModele.No_Modele),
                 {
                     StringBuilder critere = new StringBuilder();
                     //controle sur tous les critères de modèle
-                    critere.AppendFormat($"(t.modele->>'Code_Modele') = '{StringSQL.AddSlash(stModele.Code_Modele ?? "")}'");
+                    critere.Append($"(t.modele->>'Code_Modele') = '{StringSQL.AddSlash(stModele.Code_Modele ?? "")}'");
 
                     if (_AModifier(stModele.Marque.No) && _InfoImportation[OptionImportion.CrontroleMarque].TBool == TBool.False)
                         critere.AppendFormat(" AND (t.modele->'Marque'->>'No') = '{0}'", stModele.Marque.No ?? 0);
@@ -307,7 +307,10 @@ WHERE no_modele = '{0}' and code_sous_famille is not null", stModele.No_Modele),
                 //pour le moment on ne lit et met a jour le show-room
                 if (qteCdeImport.Actif || qteEclatImport.Actif || dateCdeShowroomImport.Actif)
                 {
+                    // The working copy is the staged model: the file's sizes and store quantities are merged into it.
                     StructureModele nouveauformattmp = stModele;
+                    contextemetier.SQLReader("SELECT modele FROM tmpmodele WHERE no_tmpmodele = @p0",
+                        data => nouveauformattmp = Newtonsoft.Json.JsonConvert.DeserializeObject<StructureModele>(data.DataReader.GetString(0)), noTmpModele);
 
                     List<structureTaille> hugo = new List<structureTaille>();
                     if (dateCdeShowroomImport.Actif)
@@ -363,6 +366,7 @@ WHERE no_modele = '{0}' and code_sous_famille is not null", stModele.No_Modele),
                     }
                     hugo.AddRange(nouveauformattmp.Tailles);
                     nouveauformattmp.Tailles = hugo.ToArray();
+                    stModele = nouveauformattmp;
                 }
             }
 
