@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using mellaNia.Importateur;
 using mellaNia.Utilitaire;
-using Newtonsoft.Json;
 using RepCommon;
 using RepGestionBase;
 using RepGestionBase.Replication;
@@ -105,17 +104,16 @@ namespace App
         internal static int CreationModele(string[] args)
         {
             long no = 0;
-            string json = null;
+            IModeleNew.StructureModele modele = null;
             using (ContexteMetier ctx = new ContexteMetier())
             {
                 if (args.Length == 2 && long.TryParse(args[1], out no))
-                    ctx.SQLReader("SELECT modele::text FROM tmpmodele WHERE no_tmpmodele = @p0", data => json = data.DataReader.GetString(0), no);
-                if (json == null)
+                    modele = IModeleNew.StructureModele.Charger(ctx, no);
+                if (modele == null)
                 {
                     Console.Error.WriteLine(Program.Usage);
                     return 1;
                 }
-                IModeleNew.StructureModele modele = JsonConvert.DeserializeObject<IModeleNew.StructureModele>(json);
                 foreach (string ligne in IModeleNew.CreationModele(ctx, modele, false).Split(new[] { "<br/>" }, StringSplitOptions.RemoveEmptyEntries))
                     Console.WriteLine(ligne);
                 if (modele.No_CritMod == null)

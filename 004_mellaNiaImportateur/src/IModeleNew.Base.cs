@@ -352,6 +352,15 @@ namespace mellaNia.Importateur
             {
                 return JsonConvert.SerializeObject(this);
             }
+
+            /// <summary>The model staged under that number (tmpmodele); null when there is none.</summary>
+            public static StructureModele Charger(ContexteMetier ctx, long noTmpModele)
+            {
+                StructureModele m = null;
+                ctx.SQLReader("SELECT modele::text FROM tmpmodele WHERE no_tmpmodele = @p0",
+                    data => m = JsonConvert.DeserializeObject<StructureModele>(data.DataReader.GetString(0)), noTmpModele);
+                return m;
+            }
         }
 
         /// <summary>One size of a model: its barcodes, prices, quantities per store and availability.</summary>

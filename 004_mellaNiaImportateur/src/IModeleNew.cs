@@ -308,9 +308,7 @@ WHERE no_modele = '{0}' and code_sous_famille is not null", stModele.No_Modele),
                 if (qteCdeImport.Actif || qteEclatImport.Actif || dateCdeShowroomImport.Actif)
                 {
                     // The working copy is the staged model: the file's sizes and store quantities are merged into it.
-                    StructureModele nouveauformattmp = stModele;
-                    contextemetier.SQLReader("SELECT modele FROM tmpmodele WHERE no_tmpmodele = @p0",
-                        data => nouveauformattmp = Newtonsoft.Json.JsonConvert.DeserializeObject<StructureModele>(data.DataReader.GetString(0)), noTmpModele);
+                    StructureModele nouveauformattmp = StructureModele.Charger(contextemetier, noTmpModele) ?? stModele;
 
                     List<structureTaille> hugo = new List<structureTaille>();
                     if (dateCdeShowroomImport.Actif)
