@@ -321,12 +321,14 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                     }
                     // The force flag is reset here, so the next save drops empty headers again.
                     _ForceSauveEntete = false;
+                    // A header with no other side in this save is no pair.
+                    foreach (string cle in _DicMagasinLien.Where(p => p.Value.MvtMagasinE == null || p.Value.MvtMagasinR == null).Select(p => p.Key).ToList())
+                        _DicMagasinLien.Remove(cle);
                     foreach (InfomagasinLien infoMagasinLien in _DicMagasinLien.Values)
                     {
                         // The receiving header takes its linked value from the emitting header of
-                        // the same pair; a header alone in this save has no pair.
-                        if (infoMagasinLien.MvtMagasinE != null && infoMagasinLien.MvtMagasinR != null)
-                            infoMagasinLien.MvtMagasinR.SetPointeurMemoireAutoCalcul(infoMagasinLien.MvtMagasinE, 0, "64");
+                        // the same pair.
+                        infoMagasinLien.MvtMagasinR.SetPointeurMemoireAutoCalcul(infoMagasinLien.MvtMagasinE, 0, "64");
                     }
 
                     // Empty headers are deleted after pairing, so they never enter a pair.
@@ -363,9 +365,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                     {
                         // After the save and before the commit, one mvtmagasinlien row is written
                         // per pair. It is sent to replication for both the sending and the
-                        // receiving store. A header with no other side has nothing to link.
-                        if (lien.MvtMagasinE == null || lien.MvtMagasinR == null)
-                            continue;
+                        // receiving store.
                         TClassTable mvtlien = new TClassTable(new Ref_MvtMagasinLien(), _ContexteCMetier);
 
                         mvtlien.SetPointeurMemoire(lien.MvtMagasinE, "no_mvtmagasinref", "no_mvtmagasin");
