@@ -49,7 +49,7 @@ CREATE TABLE article (
     no_article bigserial PRIMARY KEY, no_critmod bigint, no_magasin bigint, no_libtaille bigint,
     pa_hc numeric, pa numeric, pva numeric, pamp numeric, pvaht numeric, qsm integer NOT NULL DEFAULT 0);
 
--- 003 model creation (issue 8): barcodes (code.type = TTypeDeCode as int) linked to a variant's size, the sequence of the
+-- Model creation: barcodes (code.type = TTypeDeCode as int) linked to a variant's size, the sequence of the
 -- generated EAN-13, and the availabilities of a variant per size.
 CREATE TABLE code (no_code bigserial PRIMARY KEY, code text, type integer NOT NULL DEFAULT 0);
 CREATE TABLE critcode (no_critcode bigserial PRIMARY KEY, no_code bigint, no_critmod bigint, no_libtaille bigint);
@@ -59,7 +59,7 @@ CREATE TABLE disponibilite (
     datedispo date, stockfourn integer NOT NULL DEFAULT 0, typedispopack integer NOT NULL DEFAULT 0, datedispopack date,
     datemep date, vrac boolean, taillefour text);
 
--- 004 budget import (IBudget on Extracteur): a referencier's layout of a file (each field named by its ChampDImportation
+-- Budget import (IBudget on Extracteur): a referencier's layout of a file (each field named by its ChampDImportation
 -- value at its column, from 1; the options by their OptionImportion value), the budgets, the record of imported files.
 CREATE TABLE param_referencier_champ (
     no_param_referencier_champ bigserial PRIMARY KEY, no_param_referencier bigint NOT NULL, champ text NOT NULL,
@@ -74,7 +74,7 @@ CREATE TABLE fichier_import (
     no_fichier_import bigserial PRIMARY KEY, nom text, typeimport integer, no_param_referencier bigint, lignes integer,
     dateimport timestamp NOT NULL DEFAULT now());
 
--- Part 003, MetierMvt (stock movements between stores): the stores the user may emit from / receive into, the profiles,
+-- MetierMvt (stock movements between stores): the stores the user may emit from / receive into, the profiles,
 -- the supplier orders, the movement tree, the header links, and the tag codes not yet given to a header.
 ALTER TABLE magasin ADD COLUMN emis boolean NOT NULL DEFAULT true, ADD COLUMN recept boolean NOT NULL DEFAULT true;
 CREATE TABLE profil (no_profil bigserial PRIMARY KEY, no_rev_user bigint NOT NULL DEFAULT 0);
@@ -93,12 +93,12 @@ CREATE TABLE code_guid (no_code_guid bigserial PRIMARY KEY, code text NOT NULL);
 CREATE VIEW _view_code_guid AS SELECT no_code_guid, code FROM code_guid c
     WHERE NOT EXISTS (SELECT 1 FROM mvtmagasin m WHERE m.tag = trim(both '*' from c.code));
 
--- Model sheet (002_FicheStockModele): the model's themes, the values of the lookup properties of the variants
+-- Model sheet: the model's themes, the values of the lookup properties of the variants
 -- (property numero = n for CritPropriete<n>); the photos of the tiles are the slideshows' below.
 CREATE TABLE theme (no_theme bigserial PRIMARY KEY, no_modele bigint, libelle text);
 CREATE TABLE critpropriete (no_critpropriete bigserial PRIMARY KEY, numero integer, libelle text);
 
--- Classification screen (001_BaseSetup): the websites and a classification's catalogue data per website
+-- Classification screen: the websites and a classification's catalogue data per website
 -- (siclassification), the taxes, the label layouts, and the photos of the slideshows stored under their sequence number.
 CREATE TABLE website (no_website bigserial PRIMARY KEY, code text, libelle text);
 CREATE TABLE siclassification (
@@ -109,7 +109,7 @@ CREATE TABLE etiquette (no_etiquette bigserial PRIMARY KEY, code text, libelle t
 CREATE TABLE photo (no_photo bigserial PRIMARY KEY, no_diaporama bigint, image bytea);
 CREATE SEQUENCE diaporama_seq;
 
--- 004 model import and creation (issues 7, 8: IModeleNew): the sizes of a grid, the staged models (modele = the JSON of
+-- Model import and creation (IModeleNew): the sizes of a grid, the staged models (modele = the JSON of
 -- StructureModele.ToJSON()), a model's sub-family code, and the classification's labels read when a model is loaded.
 CREATE TABLE libtaille (no_libtaille bigserial PRIMARY KEY, no_grille_taille bigint, libelle text, ordre integer NOT NULL DEFAULT 0);
 CREATE TABLE tmpmodele (
