@@ -21,10 +21,10 @@ namespace mellaNia.Importateur
 {
     public partial class IModeleNew : Extracteur, IModeleRef
     {
-        public static string CreationModele(ContexteMetier contextemetier, IModeleNew.StructureModele stModele, bool ModifModele)
+        public static string CreationModele(ContexteMetier contextemetier, StructureModele stModele, bool ModifModele)
         {
-            global::System.Collections.Generic.List<string> list = new global::System.Collections.Generic.List<string>();
-            global::System.Collections.Generic.List<string> list2 = new global::System.Collections.Generic.List<string>();
+            List<string> erreurs = new List<string>();
+            List<string> messages = new List<string>();
             try
             {
                 Instructions instructions = new Instructions();
@@ -33,14 +33,14 @@ namespace mellaNia.Importateur
                 ForceChampsDefaut(ref stModele.Categorie2);
                 ForceChampsDefaut(ref stModele.Categorie3);
                 ForceChampsDefaut(ref stModele.Categorie4);
-                global::System.Collections.Generic.Dictionary<long?, global::System.Collections.Generic.Dictionary<string, IModeleNew._ITaille>> grilles = IModeleNew.GetGrilles(contextemetier);
+                Dictionary<long?, Dictionary<string, _ITaille>> grilles = GetGrilles(contextemetier);
                 if (grilles == null)
                 {
-                    return string.Join("<br/>", list);
+                    return string.Join("<br/>", erreurs);
                 }
                 else
                 {
-                    if (IModeleNew.IsNullOrZero(stModele.GrilleTaille.No))
+                    if (IsNullOrZero(stModele.GrilleTaille.No))
                     {
                         throw new UEG_Exception(16777319, new object[]
                         {
@@ -54,87 +54,87 @@ namespace mellaNia.Importateur
                             LoadPack.Translate("Classification")
                         });
                     }
-                    string text2 = "";
-                    string text3 = "";
-                    if (stModele.Classification.No != 16384L)
+                    string noEtiquette = "";
+                    string noGroupeTaxe = "";
+                    if (stModele.Classification.No != Defaut)
                     {
                         contextemetier.SQLReader(string.Format("SELECT no_groupe_taxe, no_etiquette FROM sous_famille WHERE no_sous_famille = '{0}'", stModele.Classification.No), delegate(SQLReaderResult data)
                         {
-                            text3 = data.DataReader.IsDBNull(0) ? "" : data.DataReader.GetString(0);
-                            text2 = data.DataReader.IsDBNull(1) ? "" : data.DataReader.GetString(1);
+                            noGroupeTaxe = data.DataReader.IsDBNull(0) ? "" : data.DataReader.GetString(0);
+                            noEtiquette = data.DataReader.IsDBNull(1) ? "" : data.DataReader.GetString(1);
                         });
                     }
-                    if (text3 == "")
+                    if (noGroupeTaxe == "")
                     {
-                        text3 = contextemetier.UserParams.LocalComportement.TaxeDefault;
-                        if (text3 == "")
+                        noGroupeTaxe = contextemetier.UserParams.LocalComportement.TaxeDefault;
+                        if (noGroupeTaxe == "")
                         {
-                            text3 = ((object)contextemetier.SQLReader(string.Format("SELECT no_groupe_taxe FROM (SELECT no_groupe_taxe,  count(*) as cpt FROM sous_famille WHERE no_groupe_taxe is not null GROUP BY no_groupe_taxe) As t ORDER BY cpt  desc LIMIT 1", new object[0])))?.ToString();
+                            noGroupeTaxe = contextemetier.SQLReader("SELECT no_groupe_taxe FROM (SELECT no_groupe_taxe,  count(*) as cpt FROM sous_famille WHERE no_groupe_taxe is not null GROUP BY no_groupe_taxe) As t ORDER BY cpt  desc LIMIT 1")?.ToString();
                         }
                     }
-                    if (text2 == "")
+                    if (noEtiquette == "")
                     {
-                        text2 = contextemetier.UserParams.LocalComportement.EtiquetteDefault;
-                        if (text2 == "")
+                        noEtiquette = contextemetier.UserParams.LocalComportement.EtiquetteDefault;
+                        if (noEtiquette == "")
                         {
-                            text2 = ((object)contextemetier.SQLReader(string.Format("SELECT no_etiquette FROM (SELECT no_etiquette,  count(*) as cpt FROM sous_famille WHERE no_etiquette is not null GROUP BY no_etiquette) As t ORDER BY cpt  desc LIMIT 1", new object[0])))?.ToString();
+                            noEtiquette = contextemetier.SQLReader("SELECT no_etiquette FROM (SELECT no_etiquette,  count(*) as cpt FROM sous_famille WHERE no_etiquette is not null GROUP BY no_etiquette) As t ORDER BY cpt  desc LIMIT 1")?.ToString();
                         }
                     }
                     if (contextemetier.UserParams.LocalComportement.ForceEtiquette)
                     {
-                        text2 = contextemetier.UserParams.LocalComportement.EtiquetteDefault;
+                        noEtiquette = contextemetier.UserParams.LocalComportement.EtiquetteDefault;
                     }
                     if (contextemetier.UserParams.LocalComportement.ForceTaxe)
                     {
-                        text3 = contextemetier.UserParams.LocalComportement.TaxeDefault;
+                        noGroupeTaxe = contextemetier.UserParams.LocalComportement.TaxeDefault;
                     }
-                    if (IModeleNew.IsNullOrZero(stModele.No_Modele))
+                    if (IsNullOrZero(stModele.No_Modele))
                     {
-                        string text4 = string.Format("m.code_modele = '{0}'", stModele.Code_Modele.Replace("'", "''"));
+                        string critereModele = string.Format("m.code_modele = '{0}'", stModele.Code_Modele.Replace("'", "''"));
                         if (stModele.Marque.No != null)
                         {
-                            text4 += string.Format(" AND m.No_Marque = '{0}'", stModele.Marque.No);
+                            critereModele += string.Format(" AND m.No_Marque = '{0}'", stModele.Marque.No);
                         }
                         if (stModele.Categorie1.No != null)
                         {
-                            text4 += string.Format(" AND m.no_categorie1 = '{0}'", stModele.Categorie1.No);
+                            critereModele += string.Format(" AND m.no_categorie1 = '{0}'", stModele.Categorie1.No);
                         }
                         if (stModele.Categorie2.No != null)
                         {
-                            text4 += string.Format(" AND m.no_categorie2 = '{0}'", stModele.Categorie2.No);
+                            critereModele += string.Format(" AND m.no_categorie2 = '{0}'", stModele.Categorie2.No);
                         }
                         if (stModele.Categorie3.No != null)
                         {
-                            text4 += string.Format(" AND m.no_categorie3 = '{0}'", stModele.Categorie3.No);
+                            critereModele += string.Format(" AND m.no_categorie3 = '{0}'", stModele.Categorie3.No);
                         }
                         if (stModele.Categorie4.No != null)
                         {
-                            text4 += string.Format(" AND m.no_categorie4 = '{0}'", stModele.Categorie4.No);
+                            critereModele += string.Format(" AND m.no_categorie4 = '{0}'", stModele.Categorie4.No);
                         }
                         if (stModele.Classification.No != null)
                         {
-                            text4 += string.Format(" AND m.no_classification = '{0}'", stModele.Classification.No);
+                            critereModele += string.Format(" AND m.no_classification = '{0}'", stModele.Classification.No);
                         }
-                        stModele.No_Modele = (long?)contextemetier.SQLReader(string.Format("SELECT m.no_modele FROM modele as m WHERE {0}", text4));
+                        stModele.No_Modele = (long?)contextemetier.SQLReader(string.Format("SELECT m.no_modele FROM modele as m WHERE {0}", critereModele));
                     }
-                    if (!IModeleNew.IsNullOrZero(stModele.No_Modele) && IModeleNew.IsNullOrZero(stModele.No_CritMod))
+                    if (!IsNullOrZero(stModele.No_Modele) && IsNullOrZero(stModele.No_CritMod))
                     {
-                        string text5 = string.Format("c.no_modele = '{0}'", stModele.No_Modele);
-                        text5 += string.Format(" AND n1.libelle = '{0}' ", RepCommon.StringSQL.AddSlash(stModele.Niveau1.LibellePolaris ?? ""));
-                        text5 += string.Format(" AND n2.libelle = '{0}' ", RepCommon.StringSQL.AddSlash(stModele.Niveau2.LibellePolaris ?? ""));
-                        text5 += string.Format(" AND n3.libelle = '{0}' ", RepCommon.StringSQL.AddSlash(stModele.Niveau3.LibellePolaris ?? ""));
-                        text5 += string.Format(" AND n4.libelle = '{0}' ", RepCommon.StringSQL.AddSlash(stModele.Niveau4.LibellePolaris ?? ""));
-                        stModele.No_CritMod = (long?)contextemetier.SQLReader(string.Format("SELECT c.no_critmod FROM critmod as c LEFT JOIN niveau1 as n1 ON(n1.no_niveau1 = c.no_niveau1) LEFT JOIN niveau2 as n2 ON(n2.no_niveau2 = c.no_niveau2) LEFT JOIN niveau3 as n3 ON(n3.no_niveau3 = c.no_niveau3) LEFT JOIN niveau4 as n4 ON(n4.no_niveau4 = c.no_niveau4) WHERE {0}", text5));
+                        string critereCritMod = string.Format("c.no_modele = '{0}'", stModele.No_Modele);
+                        critereCritMod += string.Format(" AND n1.libelle = '{0}' ", RepCommon.StringSQL.AddSlash(stModele.Niveau1.LibellePolaris ?? ""));
+                        critereCritMod += string.Format(" AND n2.libelle = '{0}' ", RepCommon.StringSQL.AddSlash(stModele.Niveau2.LibellePolaris ?? ""));
+                        critereCritMod += string.Format(" AND n3.libelle = '{0}' ", RepCommon.StringSQL.AddSlash(stModele.Niveau3.LibellePolaris ?? ""));
+                        critereCritMod += string.Format(" AND n4.libelle = '{0}' ", RepCommon.StringSQL.AddSlash(stModele.Niveau4.LibellePolaris ?? ""));
+                        stModele.No_CritMod = (long?)contextemetier.SQLReader(string.Format("SELECT c.no_critmod FROM critmod as c LEFT JOIN niveau1 as n1 ON(n1.no_niveau1 = c.no_niveau1) LEFT JOIN niveau2 as n2 ON(n2.no_niveau2 = c.no_niveau2) LEFT JOIN niveau3 as n3 ON(n3.no_niveau3 = c.no_niveau3) LEFT JOIN niveau4 as n4 ON(n4.no_niveau4 = c.no_niveau4) WHERE {0}", critereCritMod));
                     }
                     MetierModele metierModele;
                     MetierModele.CritMod critmod;
-                    if (!IModeleNew.IsNullOrZero(stModele.No_CritMod))
+                    if (!IsNullOrZero(stModele.No_CritMod))
                     {
                         metierModele = MetierModele.LoadFromCritMod(contextemetier, Convert.ToInt64(stModele.No_CritMod), null);
                         critmod = metierModele.GetCritMod((long)stModele.No_CritMod);
                         stModele.No_Modele = metierModele.GetModeleNoModele();
                     }
-                    else if (!IModeleNew.IsNullOrZero(stModele.No_Modele))
+                    else if (!IsNullOrZero(stModele.No_Modele))
                     {
                         metierModele = MetierModele.LoadFromModeleOnly(contextemetier, Convert.ToInt64(stModele.No_Modele), false, null);
                         critmod = metierModele.GetCritMod(metierModele.AddCritMod());
@@ -145,16 +145,16 @@ namespace mellaNia.Importateur
                         critmod = metierModele.GetCritMod(metierModele.AddCritMod());
                     }
                     metierModele.SetModeleGrilleTaille(stModele.GrilleTaille != null ? stModele.GrilleTaille.No : null);
-                    metierModele.SetModeleSous_Famille((stModele.Classification == null) ? null : new long?(stModele.Classification.No.Value));
-                    metierModele.SetModeleCategorie(1, (stModele.Categorie1 == null) ? null : new long?(stModele.Categorie1.No.Value), "");
-                    metierModele.SetModeleCategorie(2, (stModele.Categorie2 == null) ? null : new long?(stModele.Categorie2.No.Value), "");
-                    metierModele.SetModeleCategorie(3, (stModele.Categorie3 == null) ? null : new long?(stModele.Categorie3.No.Value), "");
-                    metierModele.SetModeleCategorie(4, (stModele.Categorie4 == null) ? null : new long?(stModele.Categorie4.No.Value), "");
-                    metierModele.SetModeleMarque(new long?(Convert.ToInt64(stModele.Marque?.No)));
+                    metierModele.SetModeleSous_Famille((stModele.Classification == null) ? null : stModele.Classification.No.Value);
+                    metierModele.SetModeleCategorie(1, (stModele.Categorie1 == null) ? null : stModele.Categorie1.No.Value, "");
+                    metierModele.SetModeleCategorie(2, (stModele.Categorie2 == null) ? null : stModele.Categorie2.No.Value, "");
+                    metierModele.SetModeleCategorie(3, (stModele.Categorie3 == null) ? null : stModele.Categorie3.No.Value, "");
+                    metierModele.SetModeleCategorie(4, (stModele.Categorie4 == null) ? null : stModele.Categorie4.No.Value, "");
+                    metierModele.SetModeleMarque(Convert.ToInt64(stModele.Marque?.No));
                     metierModele.SetModeleLibelle(stModele.LibelleModele);
                     metierModele.SetModeleCode_Modele(stModele.Code_Modele);
-                    metierModele.SetModeleGroupeTaxe(new long?(Convert.ToInt64(text3)));
-                    metierModele.SetModeleEtiquette(new long?(Convert.ToInt64(text2)));
+                    metierModele.SetModeleGroupeTaxe(Convert.ToInt64(noGroupeTaxe));
+                    metierModele.SetModeleEtiquette(Convert.ToInt64(noEtiquette));
                     metierModele.SetModeleEcoTaxe(stModele.Ecotaxe);
                     if (metierModele.GetModeleCodeRef() != null)
                     {
@@ -187,25 +187,25 @@ namespace mellaNia.Importateur
                             break;
                         }
                         TypePropriete typePropriete = (TypePropriete)contextemetier.UserParams.GetInt32("ParamsModTypePropriete" + b.ToString());
-                        string @string = contextemetier.UserParams.GetString("ParamsModFormulePropriete" + b.ToString());
+                        string formule = contextemetier.UserParams.GetString("ParamsModFormulePropriete" + b.ToString());
                         if (typePropriete == TypePropriete.Montant)
                         {
-                            string text6 = stModele.ProprieteModele[(int)(b - 1)];
+                            string montant = stModele.ProprieteModele[b - 1];
                             metierModele.SetModelePropriete(b, "", false);
-                            if (text6 != null && text6 != "" && FormatString.IsNumeric(text6))
+                            if (montant != null && montant != "" && FormatString.IsNumeric(montant))
                             {
-                                text6 = text6.Replace(NumberFormatInfo.CurrentInfo.CurrencyGroupSeparator, "").Trim();
-                                text6 = text6.Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator);
-                                metierModele.SetModelePropriete(b, Convert.ToDecimal(text6).ToString(), false);
+                                montant = montant.Replace(NumberFormatInfo.CurrentInfo.CurrencyGroupSeparator, "").Trim();
+                                montant = montant.Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator);
+                                metierModele.SetModelePropriete(b, Convert.ToDecimal(montant).ToString(), false);
                             }
                         }
                         else if (typePropriete == TypePropriete.Caractere || typePropriete == TypePropriete.HTML)
                         {
-                            metierModele.SetModelePropriete(b, calculFormule(stModele.ProprieteModele[(int)(b - 1)], @string, stModele), typePropriete == TypePropriete.HTML);
+                            metierModele.SetModelePropriete(b, calculFormule(stModele.ProprieteModele[b - 1], formule, stModele), typePropriete == TypePropriete.HTML);
                         }
                         else
                         {
-                            metierModele.SetModelePropriete(b, stModele.ProprieteModele[(int)(b - 1)], false);
+                            metierModele.SetModelePropriete(b, stModele.ProprieteModele[b - 1], false);
                         }
                     }
                     if (!string.IsNullOrEmpty(stModele.ZoneCritmod) && critmod.Zonage != stModele.ZoneCritmod)
@@ -219,9 +219,9 @@ namespace mellaNia.Importateur
                     critmod.SetNiveau(4, (stModele.Niveau4 == null) ? null : stModele.Niveau4.No, (stModele.Niveau4 == null) ? "" : (stModele.Niveau4.LibellePolaris ?? ""));
                     critmod.SetLibelle(stModele.LibelleCritere);
                     critmod.SetTag(stModele.TagCritere);
-                    critmod.SetCollection(new long?(Convert.ToInt64(stModele.Collection?.No)), "");
-                    critmod.SetSaison(new long?(Convert.ToInt64(stModele.Saison?.No)), "");
-                    critmod.SetPrixDif(new bool?(stModele.Pm));
+                    critmod.SetCollection(Convert.ToInt64(stModele.Collection?.No), "");
+                    critmod.SetSaison(Convert.ToInt64(stModele.Saison?.No), "");
+                    critmod.SetPrixDif(stModele.Pm);
                     critmod.SetVrac(stModele.Vrac.GetValueOrDefault());
                     if (critmod.CodeRef != null)
                     {
@@ -233,26 +233,26 @@ namespace mellaNia.Importateur
                         {
                             break;
                         }
-                        TypePropriete typePropriete2 = (TypePropriete)contextemetier.UserParams.GetInt32("ParamsCritTypePropriete" + b2.ToString());
-                        string string2 = contextemetier.UserParams.GetString("ParamsCritFormulePropriete" + b2.ToString());
-                        if (typePropriete2 == TypePropriete.Montant)
+                        TypePropriete typePropriete = (TypePropriete)contextemetier.UserParams.GetInt32("ParamsCritTypePropriete" + b2.ToString());
+                        string formule = contextemetier.UserParams.GetString("ParamsCritFormulePropriete" + b2.ToString());
+                        if (typePropriete == TypePropriete.Montant)
                         {
-                            string text7 = stModele.ProprieteCritmod[(int)(b2 - 1)];
+                            string montant = stModele.ProprieteCritmod[b2 - 1];
                             critmod.SetPropriete(b2, "", false);
-                            if (text7 != null && text7 != "" && FormatString.IsNumeric(text7))
+                            if (montant != null && montant != "" && FormatString.IsNumeric(montant))
                             {
-                                text7 = text7.Replace(NumberFormatInfo.CurrentInfo.CurrencyGroupSeparator, "").Trim();
-                                text7 = text7.Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator);
-                                critmod.SetPropriete(b2, Convert.ToDecimal(text7).ToString(), false);
+                                montant = montant.Replace(NumberFormatInfo.CurrentInfo.CurrencyGroupSeparator, "").Trim();
+                                montant = montant.Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator);
+                                critmod.SetPropriete(b2, Convert.ToDecimal(montant).ToString(), false);
                             }
                         }
-                        else if (typePropriete2 == TypePropriete.Caractere || typePropriete2 == TypePropriete.HTML)
+                        else if (typePropriete == TypePropriete.Caractere || typePropriete == TypePropriete.HTML)
                         {
-                            critmod.SetPropriete(b2, calculFormule(stModele.ProprieteCritmod[(int)(b2 - 1)], string2, stModele), typePropriete2 == TypePropriete.HTML);
+                            critmod.SetPropriete(b2, calculFormule(stModele.ProprieteCritmod[b2 - 1], formule, stModele), typePropriete == TypePropriete.HTML);
                         }
                         else
                         {
-                            critmod.SetPropriete(b2, stModele.ProprieteCritmod[(int)(b2 - 1)], false);
+                            critmod.SetPropriete(b2, stModele.ProprieteCritmod[b2 - 1], false);
                         }
                     }
                     if (!string.IsNullOrEmpty(stModele.GrilleCollis.LibelleFourn))
@@ -264,31 +264,28 @@ namespace mellaNia.Importateur
                     {
                         critmod.SetNoColisGrille(null);
                     }
-                    decimal num7 = decimal.MinusOne;
-                    decimal num8 = decimal.MinusOne;
-                    decimal num9 = decimal.MinusOne;
-                    decimal num10 = decimal.MinusOne;
+                    decimal pcf = decimal.MinusOne;
+                    decimal pv = decimal.MinusOne;
+                    decimal pvHT = decimal.MinusOne;
+                    decimal paReel = decimal.MinusOne;
                     TTypeDeCode typeGencodbrut = TTypeDeCode.ean13;
                     bool generationAuto = true;
                     MetierGencod metierGencod = metierModele.AddGencod(contextemetier, true, generationAuto, typeGencodbrut);
                     if (!grilles.ContainsKey(stModele.GrilleTaille.No))
                     {
-                        list.Add(LoadPack.StringFormat("La grille de taille du modèle est en quarantaine : {0}", new object[]
-                        {
-                            IModeleNew.CodageModele(stModele)
-                        }));
-                        return string.Join("<br/>", list);
+                        erreurs.Add(LoadPack.StringFormat("La grille de taille du modèle est en quarantaine : {0}", CodageModele(stModele)));
+                        return string.Join("<br/>", erreurs);
                     }
                     else
                     {
-                        global::System.Collections.Generic.Dictionary<string, IModeleNew._ITaille> dictionary = grilles[stModele.GrilleTaille.No];
-                        foreach (IModeleNew.structureTaille structureTaille in stModele._Tailles.Values)
+                        Dictionary<string, _ITaille> tailles = grilles[stModele.GrilleTaille.No];
+                        foreach (structureTaille structureTaille in stModele._Tailles.Values)
                         {
-                            if (dictionary.ContainsKey(structureTaille.Taille))
+                            if (tailles.ContainsKey(structureTaille.Taille))
                             {
                                 if (!string.IsNullOrEmpty(structureTaille.Gencod))
                                 {
-                                    long? no_Code = metierGencod.AddGencod(critmod, metierModele.GetTaille(Convert.ToInt64(dictionary[structureTaille.Taille].No_LibTaille)), structureTaille.Gencod).No_Code;
+                                    long? no_Code = metierGencod.AddGencod(critmod, metierModele.GetTaille(Convert.ToInt64(tailles[structureTaille.Taille].No_LibTaille)), structureTaille.Gencod).No_Code;
                                     if (no_Code == null)
                                     {
                                         ModifModele = true;
@@ -296,17 +293,17 @@ namespace mellaNia.Importateur
                                 }
                                 else
                                 {
-                                    int num11 = string.IsNullOrEmpty(structureTaille.TailleFour) ? 0 : 1;
-                                    if (num11 == 0)
+                                    int qte = string.IsNullOrEmpty(structureTaille.TailleFour) ? 0 : 1;
+                                    if (qte == 0)
                                     {
-                                        foreach (IModeleNew.CdeMagasin cdeMagasin in structureTaille.CdeMagasins)
+                                        foreach (CdeMagasin cdeMagasin in structureTaille.CdeMagasins)
                                         {
-                                            num11 += cdeMagasin.Qte;
+                                            qte += cdeMagasin.Qte;
                                         }
                                     }
-                                    if (num11 > 0)
+                                    if (qte > 0)
                                     {
-                                        long? no_Code2 = metierGencod.AddGencod(critmod, metierModele.GetTaille(Convert.ToInt64(dictionary[structureTaille.Taille].No_LibTaille)), default(TTypeDeCode)).No_Code;
+                                        long? no_Code2 = metierGencod.AddGencod(critmod, metierModele.GetTaille(Convert.ToInt64(tailles[structureTaille.Taille].No_LibTaille)), default(TTypeDeCode)).No_Code;
                                         if (no_Code2 == null)
                                         {
                                             ModifModele = true;
@@ -314,108 +311,95 @@ namespace mellaNia.Importateur
                                     }
                                 }
                             }
-                            if (num7 != decimal.MinusOne && !(num7 == structureTaille.PCF && num8 == structureTaille.Pv && num10 == structureTaille.PA_Reel && num9 == structureTaille.PvHT))
+                            if (pcf != decimal.MinusOne && !(pcf == structureTaille.PCF && pv == structureTaille.Pv && paReel == structureTaille.PA_Reel && pvHT == structureTaille.PvHT))
                             {
                                 if (!stModele.No_CritMod.HasValue)
                                 {
                                     stModele.Pm = true;
-                                    critmod.SetPrixDif(new bool?(true));
+                                    critmod.SetPrixDif(true);
                                 }
                                 else if (!critmod.Pm)
                                 {
-                                    critmod.SetPrixDif(new bool?(true));
+                                    critmod.SetPrixDif(true);
                                     ModifModele = true;
                                     stModele.Pm = true;
                                 }
                             }
-                            decimal? num12 = ZeroToNull(structureTaille.PCF);
-                            num7 = num12.HasValue ? num12.GetValueOrDefault() : stModele.PCF.GetValueOrDefault();
-                            num12 = ZeroToNull(structureTaille.Pv);
-                            num8 = num12.HasValue ? num12.GetValueOrDefault() : stModele.Pv.GetValueOrDefault();
-                            num12 = ZeroToNull(structureTaille.PvHT);
-                            num9 = num12.HasValue ? num12.GetValueOrDefault() : stModele.PvHT.GetValueOrDefault();
-                            num12 = ZeroToNull(structureTaille.PA_Reel);
-                            num10 = num12.HasValue ? num12.GetValueOrDefault() : stModele.PA_Reel.GetValueOrDefault();
+                            decimal? prix = ZeroToNull(structureTaille.PCF);
+                            pcf = prix.HasValue ? prix.GetValueOrDefault() : stModele.PCF.GetValueOrDefault();
+                            prix = ZeroToNull(structureTaille.Pv);
+                            pv = prix.HasValue ? prix.GetValueOrDefault() : stModele.Pv.GetValueOrDefault();
+                            prix = ZeroToNull(structureTaille.PvHT);
+                            pvHT = prix.HasValue ? prix.GetValueOrDefault() : stModele.PvHT.GetValueOrDefault();
+                            prix = ZeroToNull(structureTaille.PA_Reel);
+                            paReel = prix.HasValue ? prix.GetValueOrDefault() : stModele.PA_Reel.GetValueOrDefault();
                         }
-                        global::System.Collections.Generic.List<long> list3 = new global::System.Collections.Generic.List<long>();
+                        List<long> magasins = new List<long>();
                         if (stModele.NoMagasins.Count > 0)
                         {
-                            global::System.Collections.Generic.List<long> collection = Enumerable.ToList<long>(Enumerable.Select<IModeleNew.GroupRef, long>(stModele.NoMagasins, (IModeleNew.GroupRef x) => x.No.Value));
-                            list3.AddRange(collection);
+                            magasins.AddRange(stModele.NoMagasins.Select(x => x.No.Value));
                         }
                         else
                         {
-                            list3.Add(Convert.ToInt64(contextemetier.RepNoMagasin));
+                            magasins.Add(Convert.ToInt64(contextemetier.RepNoMagasin));
                         }
-                        bool flag = false;
-                        using (global::System.Collections.Generic.IEnumerator<long> enumerator2 = list3.GetEnumerator())
+                        bool articleAjoute = false;
+                        foreach (long no_Magasin in magasins)
                         {
-                            while (enumerator2.MoveNext())
+                            Dictionary<string, int> taillesExistantes = new Dictionary<string, int>();
+                            decimal r_pa = default(decimal);
+                            decimal r_pcf = default(decimal);
+                            decimal g_pv = default(decimal);
+                            decimal r_PvHT = default(decimal);
+                            bool prixLus = false;
+                            if (stModele.No_CritMod != null)
                             {
-                                long o_MagasinUnique = enumerator2.Current;
-                                global::System.Collections.Generic.Dictionary<string, int> dictionary2 = new global::System.Collections.Generic.Dictionary<string, int>();
-                                decimal num13 = default(decimal);
-                                decimal r_pcf = default(decimal);
-                                decimal g_pv = default(decimal);
-                                decimal r_PvHT = default(decimal);
-                                bool test = false;
-                                if (stModele.No_CritMod != null)
+                                if (!stModele.Pm)
                                 {
-                                    if (!stModele.Pm)
+                                    contextemetier.SQLReader(string.Format("SELECT a.pa_hc, a.pa, a.pva, a.pamp, a.pvaht FROM article AS a WHERE a.no_critmod = '{0}' AND a.no_magasin = '{1}' LIMIT 1", stModele.No_CritMod, no_Magasin), delegate(SQLReaderResult data)
                                     {
-                                        contextemetier.SQLReader(string.Format("SELECT a.pa_hc, a.pa, a.pva, a.pamp, a.pvaht FROM article AS a WHERE a.no_critmod = '{0}' AND a.no_magasin = '{1}' LIMIT 1", stModele.No_CritMod, o_MagasinUnique), delegate(SQLReaderResult data)
-                                        {
-                                            test = true;
-                                            r_pcf = data.DataReader.GetDecimal(0);
-                                            num13 = data.DataReader.GetDecimal(1);
-                                            g_pv = data.DataReader.GetDecimal(2);
-                                            data.DataReader.GetDecimal(3);
-                                            r_PvHT = data.DataReader.GetDecimal(4);
-                                        });
-                                    }
-                                    contextemetier.SQLReader(string.Format("SELECT DISTINCT a.no_libtaille, a.qsm FROM article AS a WHERE a.no_critmod = '{0}' AND a.no_magasin = '{1}'", stModele.No_CritMod, o_MagasinUnique), delegate(SQLReaderResult data)
-                                    {
-                                        dictionary2.Add(data.DataReader.GetString(0), data.DataReader.GetInt32(1));
+                                        prixLus = true;
+                                        r_pcf = data.DataReader.GetDecimal(0);
+                                        r_pa = data.DataReader.GetDecimal(1);
+                                        g_pv = data.DataReader.GetDecimal(2);
+                                        data.DataReader.GetDecimal(3);
+                                        r_PvHT = data.DataReader.GetDecimal(4);
                                     });
                                 }
-                                foreach (IModeleNew.structureTaille structureTaille2 in stModele._Tailles.Values)
+                                contextemetier.SQLReader(string.Format("SELECT DISTINCT a.no_libtaille, a.qsm FROM article AS a WHERE a.no_critmod = '{0}' AND a.no_magasin = '{1}'", stModele.No_CritMod, no_Magasin), delegate(SQLReaderResult data)
                                 {
-                                    decimal? nullable;
-                                    if (!test)
+                                    taillesExistantes.Add(data.DataReader.GetString(0), data.DataReader.GetInt32(1));
+                                });
+                            }
+                            foreach (structureTaille structureTaille2 in stModele._Tailles.Values)
+                            {
+                                decimal? prix;
+                                if (!prixLus)
+                                {
+                                    prix = ZeroToNull(structureTaille2.PA_Reel);
+                                    r_pa = (prix != null) ? prix.GetValueOrDefault() : stModele.PA_Reel.GetValueOrDefault();
+                                    prix = ZeroToNull(structureTaille2.PCF);
+                                    r_pcf = (prix != null) ? prix.GetValueOrDefault() : stModele.PCF.GetValueOrDefault();
+                                    prix = ZeroToNull(structureTaille2.Pv);
+                                    g_pv = (prix != null) ? prix.GetValueOrDefault() : stModele.Pv.GetValueOrDefault();
+                                    prix = ZeroToNull(structureTaille2.PvHT);
+                                    r_PvHT = (prix != null) ? prix.GetValueOrDefault() : stModele.PvHT.GetValueOrDefault();
+                                }
+                                if (tailles.ContainsKey(structureTaille2.Taille))
+                                {
+                                    if (!taillesExistantes.ContainsKey(tailles[structureTaille2.Taille].No_LibTaille) || (!stModele.Pm && ModifModele != false))
                                     {
-                                        nullable = ZeroToNull(structureTaille2.PA_Reel);
-                                        num13 = (nullable != null) ? nullable.GetValueOrDefault() : stModele.PA_Reel.GetValueOrDefault();
-                                        nullable = ZeroToNull(structureTaille2.PCF);
-                                        r_pcf = (nullable != null) ? nullable.GetValueOrDefault() : stModele.PCF.GetValueOrDefault();
-                                        nullable = ZeroToNull(structureTaille2.Pv);
-                                        g_pv = (nullable != null) ? nullable.GetValueOrDefault() : stModele.Pv.GetValueOrDefault();
-                                        nullable = ZeroToNull(structureTaille2.PvHT);
-                                        r_PvHT = (nullable != null) ? nullable.GetValueOrDefault() : stModele.PvHT.GetValueOrDefault();
-                                    }
-                                    if (dictionary.ContainsKey(structureTaille2.Taille))
-                                    {
-                                        if (!dictionary2.ContainsKey(dictionary[structureTaille2.Taille].No_LibTaille) || (!stModele.Pm && ModifModele != false))
+                                        critmod.AddArticle(contextemetier, Convert.ToInt64(no_Magasin), Convert.ToInt64(tailles[structureTaille2.Taille].No_LibTaille), r_pcf, r_pa, g_pv, r_PvHT);
+                                        articleAjoute = true;
+                                        if (g_pv == decimal.Zero && r_PvHT == decimal.Zero)
                                         {
-                                            critmod.AddArticle(contextemetier, Convert.ToInt64(o_MagasinUnique), Convert.ToInt64(dictionary[structureTaille2.Taille].No_LibTaille), new decimal?(r_pcf), new decimal?(num13), new decimal?(g_pv), new decimal?(r_PvHT));
-                                            flag = true;
-                                            if (g_pv == decimal.Zero && r_PvHT == decimal.Zero)
-                                            {
-                                                list.Add(LoadPack.StringFormat("La taille ({0}) pour le modèle ({1}) a un prix de vente à 0", new object[]
-                                                {
-                                                    structureTaille2.Taille,
-                                                    IModeleNew.CodageModele(stModele)
-                                                }));
-                                            }
+                                            erreurs.Add(LoadPack.StringFormat("La taille ({0}) pour le modèle ({1}) a un prix de vente à 0", structureTaille2.Taille, CodageModele(stModele)));
                                         }
                                     }
-                                    else
-                                    {
-                                        list.Add(LoadPack.StringFormat("La taille ({0}) n'existe pas pour le modèle ({1})", new object[]
-                                        {
-                                            structureTaille2.Taille,
-                                            IModeleNew.CodageModele(stModele)
-                                        }));
-                                    }
+                                }
+                                else
+                                {
+                                    erreurs.Add(LoadPack.StringFormat("La taille ({0}) n'existe pas pour le modèle ({1})", structureTaille2.Taille, CodageModele(stModele)));
                                 }
                             }
                         }
@@ -426,23 +410,19 @@ namespace mellaNia.Importateur
                             stModele.DejaImporter = true;
                             if (stModele.No_CritMod != null)
                             {
-                                IModeleNew.DispoModele(contextemetier, stModele, grilles);
+                                DispoModele(contextemetier, stModele, grilles);
                             }
                         };
-                        Instructions obj = new Instructions();
-                        if (ModifModele | flag)
+                        Instructions instructionsAEnvoyer = new Instructions();
+                        if (ModifModele | articleAjoute)
                         {
-                            list2.Add(LoadPack.StringFormat("{1} de : {0}", new object[]
-                            {
-                                IModeleNew.CodageModele(stModele),
-                                flag ? "Importation" : "Modification"
-                            }));
-                            ((CMetier)metierModele).Sauvegarde(contextemetier, true);
+                            messages.Add(LoadPack.StringFormat("{1} de : {0}", CodageModele(stModele), articleAjoute ? "Importation" : "Modification"));
+                            metierModele.Sauvegarde(contextemetier, true);
                         }
-                        obj.Add(instructions);
-                        if (obj.Count > 0)
+                        instructionsAEnvoyer.Add(instructions);
+                        if (instructionsAEnvoyer.Count > 0)
                         {
-                            contextemetier.SendToReplicateur(obj, RepCommon.Constantes.RepPriorities.Normal, RepCommon.Constantes.JobTypes.Replication, null, false);
+                            contextemetier.SendToReplicateur(instructionsAEnvoyer, RepCommon.Constantes.RepPriorities.Normal, RepCommon.Constantes.JobTypes.Replication, null, false);
                         }
                         contextemetier.Commit();
                     }
@@ -450,42 +430,27 @@ namespace mellaNia.Importateur
             }
             catch (CancelException)
             {
-                list.Clear();
+                erreurs.Clear();
                 contextemetier.RollBack();
             }
             catch (Exception ex)
             {
-                list.Add(LoadPack.StringFormat("Erreur d'importation de : {0}", new object[]
-                {
-                    IModeleNew.CodageModele(stModele)
-                }));
-                IModeleNew.WriteException(ex, list);
+                erreurs.Add(LoadPack.StringFormat("Erreur d'importation de : {0}", CodageModele(stModele)));
+                WriteException(ex, erreurs);
                 contextemetier.RollBack();
             }
             finally
             {
-                using (global::System.Collections.Generic.IEnumerator<string> enumerator = list2.GetEnumerator())
+                foreach (string message in messages)
                 {
-                    while (enumerator.MoveNext())
-                    {
-                        string arg = enumerator.Current;
-                        contextemetier.Logs.Info(arg, new object[]
-                        {
-                        });
-                    }
+                    contextemetier.Logs.Info(message);
                 }
-                using (global::System.Collections.Generic.IEnumerator<string> enumerator2 = list.GetEnumerator())
+                foreach (string erreur in erreurs)
                 {
-                    while (enumerator2.MoveNext())
-                    {
-                        string arg2 = enumerator2.Current;
-                        contextemetier.Logs.Warning(arg2, new object[]
-                        {
-                        });
-                    }
+                    contextemetier.Logs.Warning(erreur);
                 }
             }
-            return string.Join("<br/>", list);
+            return string.Join("<br/>", erreurs);
         }
     }
 }
