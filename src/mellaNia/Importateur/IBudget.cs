@@ -148,7 +148,7 @@ namespace mellaNia.Importateur
 
             ctx.SendToReplicateur(100, Instructions, Constantes.RepPriorities.Normal, Constantes.JobTypes.Synchronization, null, false);
 
-            _IExtracteur.SendToReplicateur(Source, (Instruction)AddControlFile());
+            _IExtracteur.SendToReplicateur(Source, AddControlFile());
         }
 
         #endregion

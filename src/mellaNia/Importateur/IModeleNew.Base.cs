@@ -1,4 +1,4 @@
-// IModeleNew's missing part: the model importer on Extracteur. Each line of the file gives one size of one model
+// IModeleNew, the model importer on Extracteur. Each line of the file gives one size of one model
 // (a model being one variant: code, brand and levels); the lines of a model gather into one StructureModele, and
 // each model then goes through RechercheExistant, which stages it in tmpmodele (its JSON from ToJSON).
 using System;

@@ -212,13 +212,13 @@ namespace mellaNia.Importateur
         {
             // Treats zero as "no value", so that a zero read from input is stored as null. A null
             // input stays null.
-            if (value == (decimal)0) return null;
+            if (value == 0) return null;
             return value;
         }
 
         public static long? ZeroToNull(long? value)
         {
-            if (value == (long)0) return null;
+            if (value == 0) return null;
             return value;
         }
 
@@ -244,7 +244,7 @@ namespace mellaNia.Importateur
                             metierDispo.AddDispo(Convert.ToInt64(dico[iter.Taille].No_LibTaille), iter.TypeDispo, iter.DateDispo, iter.StockFourn.Value, iter.TypeDispoPack, iter.DateDispoPack, iter.DateMEP, iter.VracTaille, iter.TailleFour); // mettre a jour ou ajouter les dispo a sauvegarder par rapport au modele 0000
                     }
 
-                    ((CMetier)metierDispo).Sauvegarde(contextemetier, true);          // sauvegarder
+                    metierDispo.Sauvegarde(contextemetier, true);          // sauvegarder
                 }
             }
         }
@@ -271,22 +271,22 @@ namespace mellaNia.Importateur
                     index++;
                     if (modele.CodeDouane == "" || modele.CodeDouane == null) modele.CodeDouane = data.DataReader.GetString(index);
                     index++;
-                    // A reference whose number is null or equals the 0x4000 value is treated as
+                    // A reference whose number is null or equals the default (Defaut) is treated as
                     // unset and replaced by the stored one.
-                    if (modele.Classification == null || !modele.Classification.No.HasValue || modele.Classification.No == 0x4000) modele.Classification = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
+                    if (modele.Classification == null || !modele.Classification.No.HasValue || modele.Classification.No == Defaut) modele.Classification = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
                     index += 2;
                     // Brand is never kept from input and is always replaced by the database value.
                     modele.Marque = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
                     index += 2;
                     if (modele.Fournisseur == null || !modele.Fournisseur.No.HasValue) modele.Fournisseur = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
                     index += 2;
-                    if (modele.Categorie1 == null || !modele.Categorie1.No.HasValue || modele.Categorie1.No == 0x4000) modele.Categorie1 = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
+                    if (modele.Categorie1 == null || !modele.Categorie1.No.HasValue || modele.Categorie1.No == Defaut) modele.Categorie1 = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
                     index += 2;
-                    if (modele.Categorie2 == null || !modele.Categorie2.No.HasValue || modele.Categorie2.No == 0x4000) modele.Categorie2 = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
+                    if (modele.Categorie2 == null || !modele.Categorie2.No.HasValue || modele.Categorie2.No == Defaut) modele.Categorie2 = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
                     index += 2;
-                    if (modele.Categorie3 == null || !modele.Categorie3.No.HasValue || modele.Categorie3.No == 0x4000) modele.Categorie3 = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
+                    if (modele.Categorie3 == null || !modele.Categorie3.No.HasValue || modele.Categorie3.No == Defaut) modele.Categorie3 = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
                     index += 2;
-                    if (modele.Categorie4 == null || !modele.Categorie4.No.HasValue || modele.Categorie4.No == 0x4000) modele.Categorie4 = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
+                    if (modele.Categorie4 == null || !modele.Categorie4.No.HasValue || modele.Categorie4.No == Defaut) modele.Categorie4 = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
                     index += 2;
                     if (modele.Pays == null || !modele.Pays.No.HasValue) modele.Pays = new GroupRef { No = data.DataReader.GetInt64(index), LibelleFourn = "", LibellePolaris = data.DataReader.GetString(index + 1) };
                     index += 2;

@@ -190,7 +190,7 @@ namespace mellaNia.Importateur
             #region gestion des photos
             _CalculPhoto(contextemetier, stModele);
             #endregion
-            if (stModele.Classification.No == 16384 && stModele.No_Modele.HasValue)
+            if (stModele.Classification.No == Defaut && stModele.No_Modele.HasValue)
             {
                 string code_rfs = "";
                 contextemetier.SQLReader(StringFormat(@"SELECT code_sous_famille
@@ -249,20 +249,20 @@ WHERE no_modele = '{0}' and code_sous_famille is not null", stModele.No_Modele),
                         critere.AppendFormat(" AND (t.modele->'Marque'->>'No') = '{0}'", stModele.Marque.No ?? 0);
 
                     if (_AModifier(stModele.Categorie1.No) && _InfoImportation[OptionImportion.CrontroleCat1].TBool == TBool.False)
-                        critere.AppendFormat(" AND (t.modele->'Categorie1'->>'No') = '{0}'", stModele.Categorie1.No ?? 16384);
+                        critere.AppendFormat(" AND (t.modele->'Categorie1'->>'No') = '{0}'", stModele.Categorie1.No ?? Defaut);
 
                     if (_AModifier(stModele.Categorie2.No) && _InfoImportation[OptionImportion.CrontroleCat2].TBool == TBool.False)
-                        critere.AppendFormat(" AND (t.modele->'Categorie2'->>'No') = '{0}'", stModele.Categorie2.No ?? 16384);
+                        critere.AppendFormat(" AND (t.modele->'Categorie2'->>'No') = '{0}'", stModele.Categorie2.No ?? Defaut);
 
                     if (_AModifier(stModele.Categorie3.No) && _InfoImportation[OptionImportion.CrontroleCat3].TBool == TBool.False)
-                        critere.AppendFormat(" AND (t.modele->'Categorie3'->>'No') = '{0}'", stModele.Categorie3.No ?? 16384);
+                        critere.AppendFormat(" AND (t.modele->'Categorie3'->>'No') = '{0}'", stModele.Categorie3.No ?? Defaut);
 
                     if (_AModifier(stModele.Categorie4.No) && _InfoImportation[OptionImportion.CrontroleCat4].TBool == TBool.False)
-                        critere.AppendFormat(" AND (t.modele->'Categorie4'->>'No') = '{0}'", stModele.Categorie4.No ?? 16384);
+                        critere.AppendFormat(" AND (t.modele->'Categorie4'->>'No') = '{0}'", stModele.Categorie4.No ?? Defaut);
 
 					//gere la classification RFS
 					if (_AModifier(stModele.Classification.No) && _InfoImportation[OptionImportion.CrontroleRFS].TBool == TBool.False)
-                        critere.AppendFormat(" AND (t.modele->'Classification'->>'No') = '{0}'", stModele.Classification.No ?? 16384);
+                        critere.AppendFormat(" AND (t.modele->'Classification'->>'No') = '{0}'", stModele.Classification.No ?? Defaut);
 
 					if (this._InfoImportation[OptionImportion.CrontroleNiv1].TBool == TBool.False)
 						critere.AppendFormat(" AND (t.modele->'Niveau1'->>'LibelleFourn') = '{0}' ", StringSQL.AddSlash(stModele.Niveau1?.LibelleFourn ?? ""));
@@ -310,7 +310,7 @@ WHERE no_modele = '{0}' and code_sous_famille is not null", stModele.No_Modele),
                     // The working copy is the staged model: the file's sizes and store quantities are merged into it.
                     StructureModele nouveauformattmp = StructureModele.Charger(contextemetier, noTmpModele) ?? stModele;
 
-                    List<structureTaille> hugo = new List<structureTaille>();
+                    List<structureTaille> tailles = new List<structureTaille>();
                     if (dateCdeShowroomImport.Actif)
                     {
                         nouveauformattmp.Dateprecde = stModele.Dateprecde;
@@ -330,13 +330,13 @@ WHERE no_modele = '{0}' and code_sous_famille is not null", stModele.No_Modele),
                                     {
                                         tmptaille.Gencod = tailledataimport.Gencod;
                                     }
-                                    bool so = false;
+                                    bool magasinExiste = false;
 
                                     foreach (CdeMagasin qtecontext in tmptaille._CdeMagasins.Values)
                                     {
                                         if (qtedataimport.CodeMagasin == qtecontext.CodeMagasin)
                                         {
-                                            so = true;
+                                            magasinExiste = true;
 
                                             if (qteCdeImport.Actif)
                                             {
@@ -350,7 +350,7 @@ WHERE no_modele = '{0}' and code_sous_famille is not null", stModele.No_Modele),
                                         }
                                     }
 
-                                    if (so == false)
+                                    if (magasinExiste == false)
                                     {
                                         tmptaille._CdeMagasins.Add(qtedataimport.CodeMagasin.ToString(), qtedataimport);
                                     }
@@ -359,11 +359,11 @@ WHERE no_modele = '{0}' and code_sous_famille is not null", stModele.No_Modele),
                         }
                         if (existe == false)
                         {
-                            hugo.Add(tailledataimport);
+                            tailles.Add(tailledataimport);
                         }
                     }
-                    hugo.AddRange(nouveauformattmp.Tailles);
-                    nouveauformattmp.Tailles = hugo.ToArray();
+                    tailles.AddRange(nouveauformattmp.Tailles);
+                    nouveauformattmp.Tailles = tailles.ToArray();
                     stModele = nouveauformattmp;
                 }
             }
