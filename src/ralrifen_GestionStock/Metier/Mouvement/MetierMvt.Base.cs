@@ -20,7 +20,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
         private TypeUniversalMvt _SousType = TypeUniversalMvt.Aucun;
         private bool _ForceSauveEntete;
         private long? _no_magasinreception;
-        private decimal _no_coefpaception = 1;
+        private decimal _coefpareception = 1;
         /// <summary>Codes of _view_code_guid not yet given as tags, shared by all movements.</summary>
         internal static List<string> autoTag = new List<string>();
 
@@ -145,7 +145,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
 
         public long? GetMagasinReception() => _no_magasinreception;
 
-        public void SetMvtCdeCoefPa(decimal coefpa) { _no_coefpaception = coefpa; }
+        public void SetMvtCdeCoefPa(decimal coefpa) { _coefpareception = coefpa; }
 
         /// <summary>The single supplier of the movement (mvtent.no_fournisseur); null when it has several or none.</summary>
         public long? GetMvtEntNoFournisseur() => (long?)_MvtEnt["no_fournisseur"];

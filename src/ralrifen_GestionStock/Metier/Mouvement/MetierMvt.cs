@@ -197,7 +197,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
 
                                 // Only headers whose store is found with a non-zero Code receive
                                 // the tag.
-                                mvtmagasin["tag"] = autoTag[0].ToString();
+                                mvtmagasin["tag"] = autoTag[0];
                             }
                         }
                         autoTag.RemoveAt(0);
@@ -225,7 +225,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                     mvtlig["heureutc"] = DateTime.UtcNow;
                     mvtlig["no_rev_profil"] = no_rev_user;
                     bool detailValideTransfert = false;
-                    List<TClassTable> listLigDetValid = new List<TClassTable>();
+                    List<TClassTable> listLigDetASupprimer = new List<TClassTable>();
 
                     // on vérifie si les détails sont vides
                     TClassTables mvtdets = mvtlig.GetTables("mvtdet");
@@ -236,7 +236,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                             // si la qt_cde est à 0 pour les nouveaux détails, on efface et ne les save pas
                             if (((int)det["qt_cde"]) == 0 && det.IsCreation)
                             {
-                                listLigDetValid.Add(det);
+                                listLigDetASupprimer.Add(det);
                             }
                             else
                             {
@@ -246,7 +246,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                     }
 
                     // on supprime tous les détails inadéquates
-                    foreach (TClassTable del in listLigDetValid)
+                    foreach (TClassTable del in listLigDetASupprimer)
                     {
                         del.Delete();
                     }
@@ -268,7 +268,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                 #region Paire
                 lock (_DicMagasinLien)
                 {
-                    List<TClassTable> compare = new List<TClassTable>();
+                    List<TClassTable> entetesVides = new List<TClassTable>();
                     _DicMagasinLien.Clear();
                     foreach (TClassTable mvtmagasin in (TClassTable)_MvtEnt.GetTables("mvtmagasin"))
                     {
@@ -288,7 +288,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                             // asks to keep it. The flag lasts for one save only.
                             if (nb == 0 && !_ForceSauveEntete)
                             {
-                                compare.Add(mvtmagasin);
+                                entetesVides.Add(mvtmagasin);
                             }
                             else
                             {
@@ -332,7 +332,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                     }
 
                     // Empty headers are deleted after pairing, so they never enter a pair.
-                    foreach (TClassTable mvtmagasin in compare)
+                    foreach (TClassTable mvtmagasin in entetesVides)
                     {
                         mvtmagasin.Delete();
                     }
@@ -351,7 +351,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                             {
                                 _DicCde[no_entcde]["no_magasin"] = no_magasin;
                                 _DicCde[no_entcde]["no_magasinrec"] = _no_magasinreception;
-                                _DicCde[no_entcde]["coefpa"] = _no_coefpaception;
+                                _DicCde[no_entcde]["coefpa"] = _coefpareception;
                             }
                         });
                 }
@@ -376,9 +376,9 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                             // reception.
                             mvtlien.SetPointeurMemoire(lien.MvtMagasinR, "no_mvtmagasinvers", "no_mvtmagasin");
                         }
-                        BlockInstructions typelignes = mvtlien.Write(e.ContexteDeSauvegarde);
+                        BlockInstructions instructionsLien = mvtlien.Write(e.ContexteDeSauvegarde);
                         string[] idtable = new string[] { ((long)lien.MvtMagasinE["no_magasin"]).ToString(), ((long)lien.MvtMagasinR["no_magasin"]).ToString() };
-                        foreach (RepMetier.BlockInstructions.InformationBlock block in typelignes)
+                        foreach (RepMetier.BlockInstructions.InformationBlock block in instructionsLien)
                             e.NoReturns.Add(e.ContexteMetier.SendToReplicateur(block.GetInstuctions(), RepPriorities, JobTypes, idtable));
                     }
                 }
@@ -388,21 +388,21 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                 {
                     // Tag, when set, holds [store number, type]. Otherwise both are read from
                     // mvtmagasin using the saved number.
-                    foreach (MagicField mvtlig in _LienMvt.Values)
+                    foreach (MagicField mvtmagasinLie in _LienMvt.Values)
                     {
                         // Dans tous les cas on a le numero de magasin et le type d'enete
                         TypeRealMvt typerealmvt = TypeRealMvt.Aucune;
                         long no_magasinlien = 0;
-                        if (mvtlig.Tag != null)
+                        if (mvtmagasinLie.Tag != null)
                         {
-                            no_magasinlien = Convert.ToInt64(((object[])mvtlig.Tag)[0]);
-                            typerealmvt = (TypeRealMvt)((object[])mvtlig.Tag)[1];
+                            no_magasinlien = Convert.ToInt64(((object[])mvtmagasinLie.Tag)[0]);
+                            typerealmvt = (TypeRealMvt)((object[])mvtmagasinLie.Tag)[1];
                         }
                         else
                         {
                             // Acces a la base
                             long no_mvtmagasin;
-                            if (long.TryParse(Convert.ToString(mvtlig.Value), out no_mvtmagasin))
+                            if (long.TryParse(Convert.ToString(mvtmagasinLie.Value), out no_mvtmagasin))
                             {
                                 e.ContexteMetier.SQLReader(string.Format(@"SELECT no_magasin, typeent FROM mvtmagasin WHERE no_mvtmagasin = {0}", no_mvtmagasin), data =>
                                 {
@@ -421,7 +421,7 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                             {
                                 Instructions inst = new Instructions();
                                 MagicField field = mvtmagasin.GetMagicField("no_mvtmagasin");
-                                inst.Add(new InstInsertLienMagic("mvtmagasinlien", new Field[] { new MagicField("no_mvtmagasinref", mvtlig.Value, mvtlig.GetMagicNumber()), new MagicField("no_mvtmagasinvers", field.Value, field.GetMagicNumber()) }));
+                                inst.Add(new InstInsertLienMagic("mvtmagasinlien", new Field[] { new MagicField("no_mvtmagasinref", mvtmagasinLie.Value, mvtmagasinLie.GetMagicNumber()), new MagicField("no_mvtmagasinvers", field.Value, field.GetMagicNumber()) }));
                                 e.NoReturns.Add(e.ContexteMetier.SendToReplicateur(inst, RepPriorities, JobTypes, new string[] { ((long)mvtmagasin["no_magasin"]).ToString() }));
                             }
                         }
@@ -478,12 +478,12 @@ namespace ralrifen_GestionStock.Metier.Mouvement
                 _HashMagasin.Add(no_magasin);
             }
 
-            object e = mvtmagasin["no_magasinlien"];
-            if (e != null)
+            object no_magasinlien = mvtmagasin["no_magasinlien"];
+            if (no_magasinlien != null)
             {
-                if (!_HashMagasin.Contains((long)e))
+                if (!_HashMagasin.Contains((long)no_magasinlien))
                 {
-                    _HashMagasin.Add((long)e);
+                    _HashMagasin.Add((long)no_magasinlien);
                 }
             }
             _AddExist(mvtmagasin);
