@@ -137,6 +137,10 @@ public class ModeleImportTests
         // Created again: the variant is found, not made twice.
         Assert.Equal(0, App.Program.Lancer(new[] { "creation-modele", Staged("no_tmpmodele", j) }, out form));
         Assert.Equal("1", Sql($"SELECT count(*) FROM critmod JOIN modele USING(no_modele) WHERE code_modele = '{j}'").ToString());
+
+        // Imported again after creation: the staged row is bound to the model and variant found in the base.
+        Assert.Equal(0, App.Program.Lancer(new[] { "import-modeles", Fichier(L(j, "mod rouge", "S", "", "29.90", 9701, 4)), "97" }, out form));
+        Assert.Equal(cree("SELECT no_modele || '|' || no_critmod FROM critmod WHERE no_critmod = @c", j), Staged("no_modele || '|' || no_critmod", j));
         Assert.Equal(1, App.Program.Lancer(new[] { "creation-modele", "0" }, out form));
     }
 

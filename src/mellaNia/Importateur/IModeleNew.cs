@@ -364,6 +364,8 @@ WHERE no_modele = '{0}' and code_sous_famille is not null", stModele.No_Modele),
                     }
                     tailles.AddRange(nouveauformattmp.Tailles);
                     nouveauformattmp.Tailles = tailles.ToArray();
+                    nouveauformattmp.No_Modele = stModele.No_Modele ?? nouveauformattmp.No_Modele;
+                    nouveauformattmp.No_CritMod = stModele.No_CritMod ?? nouveauformattmp.No_CritMod;
                     stModele = nouveauformattmp;
                 }
             }
